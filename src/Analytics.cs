@@ -1,5 +1,6 @@
 using UnityEngine;
 using GameAnalyticsSDK;
+using SymmetriaNS;
 
 public static class Analytics
 {
@@ -825,7 +826,7 @@ public static class Analytics
 	public static void Finished(Record _record, bool _win, int _rounds, float _time, int _errors)
 	{
         sessionTimeEnd.SetValue(NowSeconds(), false);
-        if (Game2.instance.endReason != GameEndReason.FinishedCampaign)
+        if (Game2.instance.endReason != Game2.EndReason.Ended)
         {
             GameAnalytics.NewDesignEvent("Muertes:" + _record.id + ":" + _rounds);
         }

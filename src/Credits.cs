@@ -8,7 +8,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using ifcOptions = IxriRioOptions.InterfaceOptions;
 
 public class Credits : MonoBehaviour {
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using SymmetriaNS;
 
 public class CubiInstance : MonoBehaviour
 {
@@ -140,7 +141,7 @@ public class CubiInstance : MonoBehaviour
 		WaveGeneric.NewWave(this);
 	}
 
-	public void Prepare(int _mode, bool _enter)
+	public void Prepare(int _mode, bool _enter = false)
 	{
         float tutoTime = 0;
         if(Game2.instance.roundsDone==0)
@@ -601,6 +602,7 @@ public class CubiInstance : MonoBehaviour
 			if(drawingi.original.gameplay==Drawing.GamePlay.Swaps)
 			{
 				if(startDrag==null) startDrag = this;
+				else { drawingi.original.Swap(drawingi.inputIndex, startDrag.originalInput, originalInput); startDrag.TriggerSwap(); TriggerSwap(); startDrag = null; }
 			}
 			else
 			{

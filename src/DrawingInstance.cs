@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Melvovex;
+using SymmetriaNS;
 
 
 public class DrawingInstance : MonoBehaviour
@@ -476,7 +476,7 @@ public class DrawingInstance : MonoBehaviour
         {
             v += Vector3.right * -15;
         }
-        if (position.position == Sym.Position.Middle)
+        if (position.position == Sym.Position.Center)
         {
             s = 0;
         }

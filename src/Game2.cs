@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using SymmetriaNS;
 
 public class Game2 : MonoBehaviour {
 	public DrawingInstance model_quad;
@@ -196,7 +197,7 @@ public class Game2 : MonoBehaviour {
 		Round nRound;
 		if (currentLevel.multiplayer) {
 			nRound = currentLevel.rounds[roundsDone >= currentLevel.rounds.Count ? 0 : roundsDone];
-		} else if (currentLevel.sequencer == Level.Sequencer.StandardInOrder) {
+		} else if (currentLevel.sequencer == Level.Sequencer.Standard) {
 			nRound = currentLevel.rounds[roundsDone >= currentLevel.rounds.Count ? 0 : roundsDone].GetRound();
 		} else {
 			nRound = currentLevel.rounds[0].GetRound();
@@ -323,7 +324,7 @@ public class Game2 : MonoBehaviour {
 		if (_win) {
 			roundsDone++;
 			times.Add(currentDrawing.tTime);
-			if (currentLevel.sequencer == Level.Sequencer.StandardInOrder) {
+			if (currentLevel.sequencer == Level.Sequencer.Standard) {
 				if (currentLevel.GetMaxRounds() != int.MaxValue && roundsDone >= currentLevel.GetMaxRounds() && currentRound.gameplay != Drawing.GamePlay.Multiplayer) {
 					inGame = false;
 					timerunning = false;

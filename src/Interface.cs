@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using UnityEngine.UI;
+using SymmetriaNS;
 
 public class Interface : MonoBehaviour {
 	public static Interface instance = null;
@@ -179,7 +180,7 @@ public class Interface : MonoBehaviour {
 	public void Purchase(){
 		MelvovexAudio.WEvent("click_positive");
 		premium.Show(delegate(){
-		},currentPremiumLabel?ifcPremium.PremiumOrigin.OriginZone:ifcPremium.PremiumOrigin.OriginNova);
+		},currentPremiumLabel?ifcPremium.PremiumOrigin.NovaBanner:ifcPremium.PremiumOrigin.NovaCorner);
 	}
 
 	float maxRotTime = 1f;

@@ -44,7 +44,7 @@ public class Level {
 
 	public static List<LevelShape> levelShapes;
 
-	public Level(int _index, string _id, Round[] _rounds) {
+	public Level(int _index, string _id, params Round[] _rounds) {
 		id = _id;
 		index = _index;
 		rounds = new List<Round>();

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using SymmetriaNS;
 
 public class PopupPreLevel : PopUp {
 
@@ -144,7 +145,7 @@ public class PopupPreLevel : PopUp {
 		if (level.rounds[0].skulls>0) {icons.Add(5);}
 		if (level.rounds[0].bombNum>0) {icons.Add(8);}
 		if (level.rounds[0].numbers) {icons.Add(7);}
-		if (level.rounds[0].laser!=BoardGame.Rule.Bounce.None) {icons.Add(4);}
+		if (level.rounds[0].laser!=Drawing.LaserType.Off) {icons.Add(4);}
 		if (level.rounds[0].quake) {icons.Add(10);}
 
 		return icons.ToArray();

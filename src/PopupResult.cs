@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using SymmetriaNS;
 
 public class PopupResult : PopUp {
 
@@ -94,7 +95,7 @@ public class PopupResult : PopUp {
         if (_win) {
             var record = Profile.currentProfile.records[level];
             score.text = FormatTime(Game2.instance.levelTime);
-            if (record.Compare(Game2.instance.roundsDone, Game2.instance.levelTime) == Record.RecordSyncResult.BestNew || record.Compare(Game2.instance.roundsDone, Game2.instance.levelTime) == Record.RecordSyncResult.Same) {
+            if (record.Compare(Game2.instance.roundsDone, Game2.instance.levelTime, Game2.instance.errors) == Record.RecordSyncResult.BestNew || record.Compare(Game2.instance.roundsDone, Game2.instance.levelTime, Game2.instance.errors) == Record.RecordSyncResult.Same) {
                 best.text = Localization.GetText(9);
             }
             else {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using SymmetriaNS;
 
 #if UNITY_ANDROID 
 using GooglePlayGames;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using SymmetriaNS;
 
 public class Record
 {
@@ -116,7 +117,7 @@ public class Record
             {
                 ret = rounds.ToString();
             }
-            else if(lvl.starValue == Level.StarValue.MaxPoints)
+            else if(lvl.starValue == Level.StarValue.Rounds)
             {
                 ret = rounds.ToString();
             }
@@ -141,7 +142,7 @@ public class Record
 			time = _time;
 			errors = _errors;
 		}
-        pref.StackGame(GetLevel().starValue == Level.StarValue.MaxPoints ? _rounds : _time);
+        pref.StackGame(GetLevel().starValue == Level.StarValue.Rounds ? _rounds : _time);
         pref.Save();
         
 		return br;

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using SecPlayerPrefs;
 using Firebase.Database;
+using SymmetriaNS;
 
 public static class SaveCentral
 {

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Firebase.RemoteConfig;
 
-using ifcOptions = IxriRioOptions.InterfaceOptions;
 
 public static class ServerConfigs {
     /// <summary>
@@ -91,7 +90,7 @@ public static class ServerConfigs {
         return _default;
     }
 
-    public static string GetString(string _key, string _default) {
+    public static string GetString(string _key, string _default = "") {
         foreach (string key in FirebaseRemoteConfig.Keys) {
             if (key == game + _key) {
                 var configValue = FirebaseRemoteConfig.GetValue(game + _key);

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using SymmetriaNS;
 
 public class ifcOptions : PopUp
 {

@@ -10,8 +10,6 @@
  */
 namespace SymmetriaNS {
     using UnityEngine;
-    using GameCenter;
-    using BRIRONOR.GameServices;
 
     using Firebase;
     using Firebase.Auth;

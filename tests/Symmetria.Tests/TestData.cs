@@ -1,0 +1,95 @@
+// Shared set-up: each test gets a fresh data folder, a reset engine and the game's statics cleared; Data() loads levels and prefs.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+using SymmetriaNS;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class TestData : IDisposable
+{
+	static readonly string resources = EngineHost.resourcesPath;
+	static readonly ISocialPlatform social = Social.Active;
+	protected readonly string dir = Path.Combine(Path.GetTempPath(), "symmetria-test-" + Guid.NewGuid().ToString("N"));
+	protected readonly Pump pump = new Pump();
+
+	protected TestData()
+	{
+		Directory.CreateDirectory(dir);
+		EngineHost.dataPath = dir;
+		EngineHost.resourcesPath = resources;
+		EngineHost.systemLanguage = SystemLanguage.English;
+		EngineHost.Reset();
+		Social.Active = social;
+		SaveCentral.initialized = false;
+		Game2.instance = null;
+		Profile.currentProfile = null;
+		Options.language = null;
+		Options.lefty = null;
+	}
+
+	public virtual void Dispose()
+	{
+		EngineHost.Reset();
+		try { Directory.Delete(dir, true); } catch (IOException) { }
+	}
+
+	// A resource of this test's own: Resources.Load then reads this test's folder only.
+	protected void Resource(string _path, string _text)
+	{
+		EngineHost.resourcesPath = Path.Combine(dir, "Resources");
+		string file = Path.Combine(EngineHost.resourcesPath, _path);
+		Directory.CreateDirectory(Path.GetDirectoryName(file));
+		File.WriteAllText(file, _text);
+	}
+
+	// The game's data as Game2.Awake builds it, from a level script whose entries are separated by spaces here.
+	protected Profile Data(string _script)
+	{
+		Resource("Archlevel/data.txt", _script.Replace(' ', '\t'));
+		LevelSystem.Initialize();
+		SaveCentral.Initialize();
+		Options.Initialize();
+		Purchases.Initialize();
+		Profile.Initialize();
+		return Profile.currentProfile;
+	}
+
+	// Game2 without Awake (inactive), for rules that only read its round state.
+	protected static Game2 Game(Level _level, int _seed = 1)
+	{
+		GameObject go = new GameObject("Game2");
+		go.SetActive(false);
+		Game2.instance = go.AddComponent<Game2>();
+		Game2.instance.rd = new System.Random(_seed);
+		Game2.instance.currentLevel = _level;
+		Game2.instance.currentRound = _level == null ? null : _level.rounds[0];
+		return Game2.instance;
+	}
+}
+
+// Runs the task continuations that the game chains on the SDK stand-ins on the test thread, in order, until none is left.
+public class Pump : TaskScheduler
+{
+	readonly Queue<Task> queue = new Queue<Task>();
+	protected override void QueueTask(Task _task) { lock (queue) queue.Enqueue(_task); }
+	protected override bool TryExecuteTaskInline(Task _task, bool _queued) { return false; }
+	protected override IEnumerable<Task> GetScheduledTasks() { lock (queue) return queue.ToArray(); }
+
+	public void Run(Action _action)
+	{
+		Task.Factory.StartNew(_action, CancellationToken.None, TaskCreationOptions.None, this);
+		while (true)
+		{
+			Task t;
+			lock (queue) { if (queue.Count == 0) return; t = queue.Dequeue(); }
+			TryExecuteTask(t);
+			if (t.Exception != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(t.Exception.InnerException).Throw();
+		}
+	}
+}

@@ -409,9 +409,9 @@ public static class ArchlevelLevel
     {
         string[] split = _lines[_line].Split(separator);
         // Fields are percents, so dl|30|45|60 gives 0.30, 0.45 and 0.60.
-        float d1 = GetIllum( split[1], 30.0f );
-        float d2 = GetIllum( split[2], 40.0f );
-        float d3 = GetIllum( split[3], 50.0f );
+        float d1 = GetIllum( split[1], 0.3f );
+        float d2 = GetIllum( split[2], 0.4f );
+        float d3 = GetIllum( split[3], 0.5f );
         
         // Each density step starts at the round count of the matching star goal, rounded to the
         // nearest integer, e.g. 12.6 gives 13.

@@ -201,10 +201,11 @@ public class Drawing {
 			}
 		}
 		if (laser != LaserType.Off) {
+			float last = laserProg;
 			laserProg = Mathf.PingPong(tTime * laserSpeed, 1);
-			Zap(laserProg);
+			Zap(last, laserProg);
 			if (laser == LaserType.Double) {
-				Zap(1 - laserProg);
+				Zap(1 - last, 1 - laserProg);
 			}
 		}
 		if (onQuake > 0) {
@@ -232,13 +233,15 @@ public class Drawing {
 		}
 	}
 
-	void Zap(float _prog) {
+	void Zap(float _from, float _to) {
 		bool h = Game2.instance.currentRound.pattern.horizontal;
-		int k = Mathf.RoundToInt(_prog * ((h ? height : width) + 0.2f) - 0.6f);
+		float n = (h ? height : width) + 0.2f;
+		float a = Mathf.Min(_from, _to) * n - 0.6f, b = Mathf.Max(_from, _to) * n - 0.6f;
 		for (int i = 0; i < input.Count; i++) {
 			bool hit = false;
 			foreach (Cubi c in input[i]) {
-				if ((h ? c.y : c.x) == k && c.rstate != 0) {
+				int k = h ? c.y : c.x;
+				if (a < k && k <= b && c.rstate != 0) {
 					c.rstate = 0;
 					hit = true;
 				}

@@ -149,6 +149,7 @@ public static class Localization {
 					string morce = _s.Substring(lastSplit, (ss + 1 - lastSplit));
 					replaces.Add(morce);
 					reps.Add(PickPlural(morce, _plural));
+					cut = false;
 				}
 			}
 		}

@@ -98,6 +98,7 @@ public class PrefRecord : Pref
             _updater[_path + "/" + key + "/errors"] = m_errors;
             _updater[_path + "/" + key + "/timesPlayed"] = m_timesPlayed + m_timesPlayedBase;
             _updater[_path + "/" + key + "/tries"] = m_tries + m_triesBase;
+            _updater[_path + "/" + key + "/unlockedHints"] = m_unlockedHints;
             _updater[_path + "/" + key + "/average"] = DoAverage(m_timesPlayedBase, m_averageBase, m_timesPlayed, m_average);
             UnityEngine.Debug.Log(_path + key);
         }

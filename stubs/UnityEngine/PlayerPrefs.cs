@@ -24,7 +24,7 @@ namespace UnityEngine
 		internal static void Reload() { lock (sync) values = null; }
 		static void Set(string key, JsonElement v)
 		{
-			lock (sync) { Values()[key] = v; File.WriteAllText(file, JsonSerializer.Serialize(values)); }
+			lock (sync) { Values()[key] = v; File.WriteAllText(file + ".tmp", JsonSerializer.Serialize(values)); File.Move(file + ".tmp", file, true); }
 		}
 
 		public static bool HasKey(string key) { lock (sync) return Values().ContainsKey(key); }

@@ -22,21 +22,10 @@ public class CloudTests : TestData
 		return result;
 	}
 
-	Profile Start()
-	{
-		Profile p = Data(script);
-		if (Octahedron.id != null)
-		{
-			Octahedron.id.Erase(); Octahedron.gc_id.Erase(); Octahedron.registeredDevice.Erase();
-			if (Octahedron.processing) Octahedron.SetProcessing(false, false);
-		}
-		return p;
-	}
-
 	[Fact]
 	public void SyncRegistersThenUploadsOrMergesByTheCounters()
 	{
-		Profile p = Start();
+		Profile p = Data(script);
 		// failure: without a games id no cloud id can be made, and the watchdog ends the run after 10 s
 		EngineHost.Step(500);
 		bool? result = null;
@@ -77,7 +66,7 @@ public class CloudTests : TestData
 	[Fact]
 	public void CloudFlagsOverrideOrClearThisDevice()
 	{
-		Profile p = Start();
+		Profile p = Data(script);
 		Ranking.Authenticate(ok => { });
 		Assert.True(Sync());
 		p.level.SetValue(4);

@@ -10,7 +10,7 @@ public class LevelRulesTests : TestData
 	const string script = "junk lv|A r|3|5|7|40|1|1 1|2 r|0|4|6|30|2|0 3 st|60|40|30 sk|25 c|3 l|2|4 bo|3|4|6 nu|-5|5 rj|4 qu m|2 go|r go|p"
 		+ " lv|B r|x|x|x|x|x|x x sr|x|x|x sk|x c|x l|x|x ta|x bo|x|x|x nu|x|x rj|x m|x go|v go|i"
 		+ " lv|survival r|0|6|8|30|0|1 1|2|3|4 su|20|6|40"
-		+ " lv|C r|0|4|6|30|0|1 1 su|20|6|40 sr|3|6|9 dl|30|45|60 other|entry lv|D r|0|4|6|30|0|1 1 su|x|x|x tu m|3";
+		+ " lv|C r|0|4|6|30|0|1 1 su|20|6|40 sr|3|6|9 dl|30|45|60 other|entry lv|D r|0|4|6|40|0|1 1 su|x|x|x dl|x|x|x tu m|3";
 
 	static Round R(float _density = .3f, D _display = D.Simple) { return new Round(Drawing.GamePlay.Standard, 6, 8, _density, new Sym(P.Up, _display)); }
 
@@ -44,9 +44,8 @@ public class LevelRulesTests : TestData
 
 		// dl starts its densities at the star goals' rounds; su's defaults are 10 s down to 5 s over 20 rounds
 		Assert.Equal(new[] { .3f, .3f, .45f, .6f }, new[] { 0, 3, 8, 9 }.Select(n => c.GetDensity(n)));
-		Assert.Equal(new[] { 10, 7.5, 5, 5 }, new[] { 0, 10, 20, 30 }.Select(n => System.Math.Round(d.GetTime(n).newTime, 4)));
-		Assert.True(d.isTutorial && !c.isTutorial);
-		Assert.Equal(3, d.maxRounds);
+		Assert.Equal(.3f, d.GetDensity(5)); // dl's defaults, with no star goals all from round 0
+		Assert.Equal((Level.Sequencer.Survival, 10f, 5f, .025, true, false, 3), (d.sequencer, d.timeLevel, d.timeDecreaseMin, System.Math.Round(d.timeDecreaseRatio, 4), d.isTutorial, c.isTutorial, d.maxRounds));
 	}
 
 	[Fact]
@@ -97,7 +96,7 @@ public class LevelRulesTests : TestData
 	{
 		Game2.serverSurvival = new Level(-1, "survival", new Round(Drawing.GamePlay.Standard, 6, 8, .35f, new Sym(P.Up, D.Simple)));
 		Game2.serverSurvival.SetSurvival(16, 8, 16);
-		Game2 g = Game(new Level(-1, "survival", R()) { sequencer = Level.Sequencer.SurvivalMode });
+		Game2 g = Idle(new Level(-1, "survival", R()) { sequencer = Level.Sequencer.SurvivalMode });
 		string Play(int _done)
 		{
 			g.roundsDone = _done;
@@ -115,7 +114,7 @@ public class LevelRulesTests : TestData
 		Level l = new Level(0, "m", new Round(Drawing.GamePlay.Mines, 6, 8, .3f, new Sym(new[] { P.Left, P.Right }, D.Simple, false)));
 		l.SetSkulls(.2f); l.SetColors(3); l.SetLasers(Drawing.LaserType.Single, .5f); l.SetBombs(2, 3, 4); l.SetNumbers(true, 1, 9); l.SetEjercito(5);
 		l.rounds[0].quake = true;
-		Game(l, 3);
+		Idle(l, 3);
 		Round r = l.rounds[0].GetRound();
 		Assert.NotSame(l.rounds[0].pattern, r.pattern);
 		Assert.Contains(r.pattern.position, new[] { P.Left, P.Right });
@@ -147,7 +146,7 @@ public class LevelRulesTests : TestData
 	[Fact]
 	public void BoardIsPickedFromTheScriptsPositionsAndLeftyMirrorsIt()
 	{
-		Game(null, 7);
+		Idle(null, 7);
 		Sym s = new Sym(new[] { P.Up, P.Down, P.Left }, D.Simple, true);
 		var picked = Enumerable.Range(0, 60).Select(i => s.ChooseNew()).Distinct().OrderBy(p => p).ToArray();
 		Assert.Equal(new[] { P.Up, P.Down, P.Left }, picked);

@@ -94,5 +94,9 @@ public class RecordPrefTests : TestData
 		Assert.Equal(new[] { "6/40/1 played 12 avg 22.5 tries 5 hints 1", "5/30/2 played 12 avg 22.5 tries 5 hints 1 dirty", "4/10/0 played 10 avg 20 tries 4 hints 1" },
 			new[] { Show(better), Show(worse), Show(over) });
 		Assert.Equal("6/40/1 played 12", Show(new PrefRecord("a", true)).Substring(0, 16));
+		// the dirty record goes up whole, the hints a video unlocked with it
+		Dictionary<string, object> up = new Dictionary<string, object>();
+		worse.UploadReq(up, "p");
+		Assert.Equal((5, 1, 12), ((int)up["p/b/rounds"], (int)up["p/b/unlockedHints"], (int)up["p/b/timesPlayed"]));
 	}
 }

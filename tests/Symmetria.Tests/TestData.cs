@@ -31,11 +31,24 @@ public abstract class TestData : IDisposable
 		Profile.currentProfile = null;
 		Options.language = null;
 		Options.lefty = null;
+		Interface.disableZoneInteraction = PopupBattleResult.onBattle = PopupResult.enteredRate = ifcOptions.deployed = Publi.onVideo = false;
+		ifcPremium.interstitial = ifcPremium.videoToll = Game2.blockInteractionAuto = Game2.blockInteractionForce = Drawing.simonTurn = false;
+		Game2.timerunning = true;
+		if (Octahedron.id != null)
+		{
+			Octahedron.id.Erase(); Octahedron.gc_id.Erase(); Octahedron.registeredDevice.Erase();
+			if (Octahedron.processing) Octahedron.SetProcessing(false, false);
+		}
 	}
 
 	public virtual void Dispose()
 	{
 		EngineHost.Reset();
+		// the bundled texts back, where a test loaded texts of its own
+		EngineHost.resourcesPath = resources;
+		EngineHost.systemLanguage = SystemLanguage.English;
+		Options.language = null;
+		Localization.Initialize();
 		try { Directory.Delete(dir, true); } catch (IOException) { }
 	}
 
@@ -61,7 +74,7 @@ public abstract class TestData : IDisposable
 	}
 
 	// Game2 without Awake (inactive), for rules that only read its round state.
-	protected static Game2 Game(Level _level, int _seed = 1)
+	protected static Game2 Idle(Level _level, int _seed = 1)
 	{
 		GameObject go = new GameObject("Game2");
 		go.SetActive(false);

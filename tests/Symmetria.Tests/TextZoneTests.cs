@@ -8,7 +8,7 @@ using Xunit;
 
 public class TextZoneTests : TestData
 {
-	const string english = "Hello\tYou have #one star|many stars#\tLine\\nTwo\t## interface\tPlay\tOptions\t## codeerrors\tBad code\tUsed on this device\tExpired";
+	const string english = "Hello\tYou have #one star|many stars# in #one zone|many zones#\tLine\\nTwo\t## interface\tPlay\tOptions\t## codeerrors\tBad code\tUsed on this device\tExpired";
 
 	[Fact]
 	public void TextsByIdSectionPluralAndLanguage()
@@ -16,7 +16,7 @@ public class TextZoneTests : TestData
 		Resource("L_EN.txt", english);
 		Resource("L_ES.txt", "Hola");
 		Localization.Initialize();
-		Assert.Equal(("Hello", "You have one star", "You have many stars", "Line\nTwo", "Play", "Options", "Expired", "ERR", "NOT FOUND"),
+		Assert.Equal(("Hello", "You have one star in one zone", "You have many stars in many zones", "Line\nTwo", "Play", "Options", "Expired", "ERR", "NOT FOUND"),
 			(Localization.GetText(1), Localization.GetText(2), Localization.GetText(2, true), Localization.GetText(3), Localization.GetText("interface", 0),
 			Localization.GetText("interface", 1), Localization.GetText("codeerrors", 2), Localization.GetText(0), Localization.GetText(12)));
 		EngineHost.systemLanguage = SystemLanguage.Spanish;

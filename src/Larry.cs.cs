@@ -53,6 +53,7 @@ public class Larry : MonoBehaviour
 		allStates.Add(solve);
 
 		instance = this;
+		Game2.onSetupRound += delegate(Round _round) { if(currentState != null || repeat) NewRound(); };
 	}
 
 	public void NewRound()
@@ -64,6 +65,7 @@ public class Larry : MonoBehaviour
 	void Update()
 	{
 		// When false, the renderers below are also hidden, so Larry is not shown between games.
+		if(currentState != null && !Game2.instance.inGame) StopGame(Game2.instance.win);
 		bool nextRenderState = (currentState != null && Game2.instance.inGame && !Game2.blockInteraction);
 		if(nextRenderState)
 		{

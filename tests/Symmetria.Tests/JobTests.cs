@@ -15,7 +15,6 @@ public class JobTests : TestData
 	public JobTests()
 	{
 		Console.SetOut(log);
-		Fresh();
 		Scenes.RegisterAll();
 		EngineHost.LoadScene(0);
 	}
@@ -75,21 +74,8 @@ public class JobTests : TestData
 	void Restart()
 	{
 		EngineHost.Reset();
-		SaveCentral.initialized = false;
-		Game2.instance = null;
-		Profile.currentProfile = null;
-		Options.language = null;
-		Options.lefty = null;
-		Fresh();
+		Statics();
 		EngineHost.LoadScene(0);
-	}
-
-	// the statics a new process starts with, where a game left before this one changed them (all tests share one process)
-	static void Fresh()
-	{
-		Interface.disableZoneInteraction = PopupBattleResult.onBattle = ifcOptions.deployed = Game2.blockInteractionAuto = Game2.blockInteractionForce = false;
-		Game2.timerunning = true;
-		typeof(ServerConfigs).GetField("initialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 	}
 
 	static bool Active(string _path) { return Commands.Find(_path).activeInHierarchy; }
@@ -371,7 +357,7 @@ public class JobTests : TestData
 		finally
 		{
 			File.WriteAllText(file, "{}"); // the defaults again for the tests after this one
-			Fresh();
+			Statics();
 			pump.Run(() => { ServerConfigs.Initialize(); ServerConfigs.TryConnect(); });
 		}
 	}

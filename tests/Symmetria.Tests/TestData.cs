@@ -26,6 +26,17 @@ public abstract class TestData : IDisposable
 		EngineHost.systemLanguage = SystemLanguage.English;
 		EngineHost.Reset();
 		Social.Active = social;
+		Statics();
+		if (Octahedron.id != null)
+		{
+			Octahedron.id.Erase(); Octahedron.gc_id.Erase(); Octahedron.registeredDevice.Erase();
+			if (Octahedron.processing) Octahedron.SetProcessing(false, false);
+		}
+	}
+
+	// the game's statics as a new process starts with them (all tests share one process)
+	protected static void Statics()
+	{
 		SaveCentral.initialized = false;
 		Game2.instance = null;
 		Profile.currentProfile = null;
@@ -34,11 +45,7 @@ public abstract class TestData : IDisposable
 		Interface.disableZoneInteraction = PopupBattleResult.onBattle = PopupResult.enteredRate = ifcOptions.deployed = Publi.onVideo = false;
 		ifcPremium.interstitial = ifcPremium.videoToll = Game2.blockInteractionAuto = Game2.blockInteractionForce = Drawing.simonTurn = false;
 		Game2.timerunning = true;
-		if (Octahedron.id != null)
-		{
-			Octahedron.id.Erase(); Octahedron.gc_id.Erase(); Octahedron.registeredDevice.Erase();
-			if (Octahedron.processing) Octahedron.SetProcessing(false, false);
-		}
+		typeof(ServerConfigs).GetField("initialized", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 	}
 
 	public virtual void Dispose()

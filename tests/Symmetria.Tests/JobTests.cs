@@ -394,9 +394,10 @@ public class JobTests : TestData
 	[Fact]
 	public void Job18_LarrySolvesTheRounds()
 	{
-		Play(0, 1);
+		Play(0, 3); // four rounds whose boards change size
 		Run("send Larry StartGame");
-		for (int i = 0; i < 60 && G.roundsDone == 0; i++) Run("wait 1");
-		Assert.Equal(1, G.roundsDone);
+		for (int i = 0; i < 300 && G.inGame; i++) Run("wait 1");
+		Assert.Equal((false, true, 4), (G.inGame, G.win, G.roundsDone));
+		Assert.Empty(EngineHost.exceptions);
 	}
 }

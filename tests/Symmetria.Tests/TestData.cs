@@ -39,6 +39,7 @@ public abstract class TestData : IDisposable
 	{
 		SaveCentral.initialized = false;
 		Game2.instance = null;
+		Game2.onSetupRound = null;
 		Profile.currentProfile = null;
 		Options.language = null;
 		Options.lefty = null;

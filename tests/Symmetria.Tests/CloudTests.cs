@@ -100,34 +100,30 @@ public class CloudTests : TestData
 		ServerConfigs.RegisterCallback(() => calls++);
 		calls = 0;
 		string file = Path.Combine(dir, "remote-config.json");
+		// game time passes, then the game tries to fetch as it does each time it connects
+		void After(float _seconds) { EngineHost.Step(_seconds); pump.Run(ServerConfigs.TryConnect); }
 		try
 		{
-			EngineHost.Step(100000);
-			pump.Run(ServerConfigs.TryConnect);
+			After(100000);
 			Assert.Equal((0, 2, "Hello"), (calls, Zone.StarUnlocks(1), text.text));
 
 			File.WriteAllText(file, "{\"symmetria_stars1\": 1, \"symmetria_L_EN_1\": \"Remote\", \"symmetria_archlevel_3\": \"lv|X\\tr|0|4|6|30|0|1\\t1\"}");
-			EngineHost.Step(1799);
-			pump.Run(ServerConfigs.TryConnect);
+			After(1799);
 			Assert.Equal(0, calls);
-			EngineHost.Step(1);
-			pump.Run(ServerConfigs.TryConnect);
+			After(1);
 			Assert.Equal((1, 1, "Remote", "X"), (calls, Zone.StarUnlocks(1), text.text, Level.levels[0].id));
 
 			// a fetched config waits the whole interval; an empty one brings the defaults back but keeps the fetched levels
 			File.WriteAllText(file, "{}");
-			EngineHost.Step(3599);
-			pump.Run(ServerConfigs.TryConnect);
+			After(3599);
 			Assert.Equal(1, calls);
-			EngineHost.Step(1);
-			pump.Run(ServerConfigs.TryConnect);
+			After(1);
 			Assert.Equal((2, 2, "Hello", "X"), (calls, Zone.StarUnlocks(1), text.text, Level.levels[0].id));
 		}
 		finally
 		{
 			File.WriteAllText(file, "{}");
-			EngineHost.Step(100000);
-			pump.Run(ServerConfigs.TryConnect);
+			After(100000);
 		}
 	}
 }

@@ -9,6 +9,8 @@ using UnityEngine.UI;
 public static class Commands
 {
 	public const float frame = 1f / 30f;
+	// the SDKs' continuations run here, on this thread, after each frame and each press
+	public static readonly Pump pump = new Pump();
 
 	// runs one command; false when the game is over (quit, or the game called Application.Quit)
 	public static bool Run(string line, TextWriter output)
@@ -19,17 +21,17 @@ public static class Commands
 		{
 			switch (a[0])
 			{
-				case "wait": for (int i = Mathf.RoundToInt(float.Parse(a[1], CultureInfo.InvariantCulture) / frame); i > 0 && !EngineHost.quitRequested; i--) EngineHost.Step(frame); break;
+				case "wait": for (int i = Mathf.RoundToInt(float.Parse(a[1], CultureInfo.InvariantCulture) / frame); i > 0 && !EngineHost.quitRequested; i--) Step(); break;
 				case "send":
-					if (a.Length > 3) Find(a[1]).SendMessage(a[2], Arg(string.Join(" ", a.Skip(3))));
-					else Find(a[1]).SendMessage(a[2]);
+					if (a.Length > 3) pump.Run(() => Find(a[1]).SendMessage(a[2], Arg(string.Join(" ", a.Skip(3)))));
+					else pump.Run(() => Find(a[1]).SendMessage(a[2]));
 					break;
 				case "touch": Touch(Camera.main.WorldToScreenPoint(Find(a[1]).transform.position)); break;
 				case "cell":
 					var ci = Game2.instance.reflex_quad[int.Parse(a[1])].instances.First(c => c.originalX == int.Parse(a[2]) && c.originalY == int.Parse(a[3]));
 					Touch(Camera.main.WorldToScreenPoint(ci.transform.position));
 					break;
-				case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true)); EngineHost.Step(frame); break;
+				case "key": EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true)); Step(); break;
 				case "show": Show(output); break;
 				case "quit": return false;
 				default: output.WriteLine("unknown command: " + a[0]); break;
@@ -38,6 +40,8 @@ public static class Commands
 		catch (Exception e) { output.WriteLine("error: " + (a[0] == "cell" ? "no such cell" : e.Message)); }
 		return !EngineHost.quitRequested;
 	}
+
+	static void Step() { pump.Run(() => EngineHost.Step(frame)); }
 
 	static object Arg(string s)
 	{
@@ -54,7 +58,7 @@ public static class Commands
 		foreach (var phase in new[] { TouchPhase.Began, TouchPhase.Ended })
 		{
 			EngineHost.SetTouches(new UnityEngine.Touch { fingerId = 0, phase = phase, position = p });
-			EngineHost.Step(frame);
+			Step();
 		}
 	}
 

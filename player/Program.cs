@@ -8,7 +8,7 @@ public static class Program
 	public static void Main(string[] args)
 	{
 		Scenes.RegisterAll();
-		EngineHost.LoadScene(0);
+		Commands.pump.Run(() => EngineHost.LoadScene(0));
 		TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
 		for (string line; (line = input.ReadLine()) != null;)
 		{

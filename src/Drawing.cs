@@ -109,11 +109,13 @@ public class Drawing {
 			return;
 		}
 		Cubi c = input[_inputIndex][_x, _y];
+		bool wasRight = c.rstate == Goal(_x, _y);
 		c.rstate = (c.rstate + 1) % (colorNum + 1);
-		if (c.rstate != map[_x, _y].rstate) {
-			Game2.instance.Error();
-		} else {
+		// a tap that steps toward the model's colour is no error; one on a right cell, or that fills an empty model cell, is
+		if (c.rstate == Goal(_x, _y)) {
 			sPoints++;
+		} else if (wasRight || Goal(_x, _y) == 0) {
+			Game2.instance.Error();
 		}
 		if (c.rstate != 0 && mines.Exists(m => m.x == _x && m.y == _y)) {
 			Lose();
@@ -153,13 +155,19 @@ public class Drawing {
 		}
 	}
 
+	// the state a cell must reach: the model's, or in a Simon round the pattern, which the model shows only in turn
+	int Goal(int _x, int _y) {
+		Cubi s = simonSequence.Find(c => c.x == _x && c.y == _y);
+		return gameplay != GamePlay.Simon ? map[_x, _y].rstate : s == null ? 0 : s.rstate;
+	}
+
 	public bool CheckFinished() {
 		if (simonTurn) {
 			return false;
 		}
 		foreach (Cubi[,] b in input) {
 			foreach (Cubi c in b) {
-				if (c.rstate != map[c.x, c.y].rstate) {
+				if (c.rstate != Goal(c.x, c.y)) {
 					return false;
 				}
 			}
@@ -170,12 +178,12 @@ public class Drawing {
 	public void SearchTip2() {
 		for (int i = 0; i < input.Count; i++) {
 			Cubi t = currentTip[i];
-			if (t != null && t.rstate != map[t.x, t.y].rstate) {
+			if (t != null && t.rstate != Goal(t.x, t.y)) {
 				continue;
 			}
 			currentTip[i] = null;
 			foreach (Cubi c in input[i]) {
-				if (currentTip[i] == null && c.rstate != map[c.x, c.y].rstate) {
+				if (currentTip[i] == null && c.rstate != Goal(c.x, c.y)) {
 					currentTip[i] = c;
 				}
 			}
@@ -189,10 +197,12 @@ public class Drawing {
 			return;
 		}
 		tTime += _dt;
+		// the pattern's cells light one at a time, every half second; then the model shows none of it
 		while (simonTurn && simonShown < tTime * 2) {
-			Cubi s = simonSequence[simonShown++];
-			map[s.x, s.y].rstate = s.rstate;
-			simonTurn = simonShown < simonSequence.Count;
+			foreach (Cubi s in simonSequence) {
+				map[s.x, s.y].rstate = simonShown < simonSequence.Count && s == simonSequence[simonShown] ? s.rstate : 0;
+			}
+			simonTurn = simonShown++ < simonSequence.Count;
 		}
 		for (int i = 0; i < bombTime.Length; i++) {
 			bombTime[i] -= _dt;

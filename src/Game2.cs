@@ -381,7 +381,7 @@ public class Game2 : MonoBehaviour {
 			previousErrors = Profile.currentProfile.records[currentLevel.index].errors;
 			rsr = Profile.currentProfile.RefreshRecord(currentLevel.index, endReason == EndReason.Ended, roundsDone, levelTime, errors);
 		} else if (currentLevel.index == -1) {
-			CloseSurvival();
+			rsr = CloseSurvival();
 		} else if (currentLevel.id == "battle") {
 			Profile.currentProfile.ProcessBattle();
 		}
@@ -582,6 +582,9 @@ public class Game2 : MonoBehaviour {
 				model_quad.mainDraw = true;
 				model_quad.Set(_d, sym[i]);
 			}
+		}
+		for (; sid < reflex_quad.Length; sid++) {
+			reflex_quad[sid].Clean();
 		}
 		if (_r.startRotate) {
 			model_quad.StartRotate();

@@ -53,7 +53,8 @@ public class Larry : MonoBehaviour
 		allStates.Add(solve);
 
 		instance = this;
-		Game2.onSetupRound += delegate(Round _round) { if(currentState != null || repeat) NewRound(); };
+		// The round event comes before the new drawing is made: the new round starts on the next frame.
+		Game2.onSetupRound += delegate(Round _round) { if(currentState != null || repeat) { Clean(); Invoke("NewRound", 0); } };
 	}
 
 	public void NewRound()

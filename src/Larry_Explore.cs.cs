@@ -23,6 +23,7 @@ public class Larry_Explore : LarryState
 			if(Larry.instance.identify.chunks[i].explored < _min)
 			{
 				_min = Larry.instance.identify.chunks[i].explored;
+				_chunk = i;
 			}
 		}
 

@@ -123,7 +123,7 @@ public class ifcPremium : MonoBehaviour
 
         if (Publi.ready && Application.internetReachability != NetworkReachability.NotReachable)
         {
-            Publi.ShowRewardedAd();
+            Publi.ShowRewardedAd(ViewedVideo);
         }
         else
         {

@@ -28,10 +28,11 @@ namespace SymmetriaNS {
             get { return Publi_Appodeal.instance.readyInterstitial; }
         }
 
-        public static void ShowRewardedAd() {
+        public static void ShowRewardedAd(Action _doAfterAd = null) {
             // rewarded is cleared before the ready test, and while it stays false
             // RewardedVideoFinished may grant one reward.
             rewarded = false;
+            doAfterAd = _doAfterAd;
             if (ready) {
                 Publi_Appodeal.instance.ShowRewardedAd();
                 onVideo = true;
@@ -49,10 +50,14 @@ namespace SymmetriaNS {
 
         public static void RewardedVideoFinished() {
             // This guard grants at most once per ShowRewardedAd, for the record of the level being
-            // played.
+            // played, unless the video was started with an action of its own.
             if (!rewarded) {
                 onVideo = false;
                 rewarded = true;
+                if (doAfterAd != null) {
+                    doAfterAd();
+                    return;
+                }
                 Record r = Profile.currentProfile.records[Game2.instance.currentLevel.index];
                 r.hints = true;
                 Options.hints.SetValue(true, false);

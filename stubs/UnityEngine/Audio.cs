@@ -1,4 +1,5 @@
-// Stand-in for Unity's audio (AudioSource, AudioClip, AudioMixerGroup): nothing is played; Play and PlayOneShot print "[audio] play <clip>".
+// Stand-in for Unity's audio (AudioSource, AudioClip, AudioMixerGroup): nothing is played; Play and PlayOneShot print "[audio] play <clip>"
+// when it would be heard (a looping source that is played silent is printed once its volume makes it heard).
 using System;
 
 namespace UnityEngine.Audio
@@ -14,9 +15,12 @@ namespace UnityEngine
 
 	public class AudioSource : Behaviour
 	{
-		bool m_Playing;
+		bool m_Playing, m_Heard;
+		float m_Volume = 1f;
+		// below one step of 16-bit sound nothing is heard
+		static bool Audible(float volume) { return volume >= 1f / 32768; }
 		public AudioClip clip { get; set; }
-		public float volume { get; set; } = 1f;
+		public float volume { get { return m_Volume; } set { m_Volume = value; if (isPlaying && !m_Heard) Print(); } }
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		public bool playOnAwake { get; set; } = true;
@@ -30,12 +34,14 @@ namespace UnityEngine
 		{
 			if (clip == null) return;
 			m_Playing = true;
-			Console.WriteLine("[audio] play " + clip.name);
+			m_Heard = false;
+			Print();
 		}
+		void Print() { if (Audible(volume)) { m_Heard = true; Console.WriteLine("[audio] play " + clip.name); } }
 
 		public void PlayOneShot(AudioClip clip, float volumeScale)
 		{
-			if (clip != null) Console.WriteLine("[audio] play " + clip.name);
+			if (clip != null && Audible(volume * volumeScale)) Console.WriteLine("[audio] play " + clip.name);
 		}
 
 		public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { Array.Clear(samples, 0, samples.Length); }

@@ -1,4 +1,4 @@
-// Rules of one round's board in the game scene: taps, the end of a round, and what each gameplay and modifier does to it.
+// Rules of one round's board in the game scene: taps, the end of a round, what each gameplay and modifier does to it, and where Larry plays next.
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -44,10 +44,17 @@ public class DrawingRulesTests : TestData
 	public void TapsCycleColoursAndARoundEndsWhenEveryInputMirrorsTheModel()
 	{
 		Drawing d = Play(R(G.Standard, Sym.Display.Line, 2), 2);
+		Game.currentLevel.rounds.Add(R(G.Standard)); // a second round on one board
 		Assert.Equal(2, d.input.Count);
 		Cubi empty = d.input[0].Cast<Cubi>().First(c => d.map[c.x, c.y].rstate == 0);
 		Tick(d, empty); Tick(d, empty); Tick(d, empty);
 		Assert.Equal((2, 1f, 0), (Game.errors, d.sPoints, empty.rstate));
+		// the taps that step a cell toward the model's second colour are no errors; one more on the right cell is
+		Cubi second = d.input[0].Cast<Cubi>().First(c => d.map[c.x, c.y].rstate == 2);
+		Tick(d, second); Tick(d, second);
+		Assert.Equal((2, 2f), (Game.errors, d.sPoints));
+		Tick(d, second);
+		Assert.Equal(3, Game.errors);
 		Solve(d, 0);
 		Assert.Equal((true, 0, false), (Game.inGame, Game.roundsDone, d.CheckFinished()));
 		Solve(d, 1);
@@ -55,7 +62,8 @@ public class DrawingRulesTests : TestData
 		Wait(1);
 		Drawing next = Game.currentDrawing;
 		Assert.True(next != d && Game.inGame);
-		Solve(next, 0); Solve(next, 1);
+		Assert.Equal((1, null), (next.input.Count, Game.reflex_quad[1].instances)); // the board this round does not use holds no cells
+		Solve(next, 0);
 		Assert.Equal((2, false, true), (Game.roundsDone, Game.inGame, Game.win));
 	}
 
@@ -80,21 +88,23 @@ public class DrawingRulesTests : TestData
 	}
 
 	[Fact]
-	public void SimonShowsItsCellsOneByOneBeforeTheBoardCanBeMatched()
+	public void SimonLightsItsCellsInTurnThenHidesThemAndTheBoardIsMatchedFromMemory()
 	{
 		Drawing d = Play(R(G.Simon));
-		int n = d.simonSequence.Count;
 		Assert.Equal((true, 0), (Drawing.simonTurn, Lit(d.map)));
 		Cubi c = d.input[0][0, 0];
 		Tick(d, c);
 		if (c.rstate != 0) Tick(d, c);
 		Assert.True(Game.inGame);
-		Wait(1 / 30f);
-		Assert.Equal(1, Lit(d.map));
-		Wait(n / 2f + 1);
-		Assert.Equal((false, n), (Drawing.simonTurn, Lit(d.map)));
-		Assert.All(d.simonSequence, s => Assert.Equal(s.rstate, d.map[s.x, s.y].rstate));
-		Solve(d, 0);
+		for (int k = 0; k < d.simonSequence.Count; k++)
+		{
+			Cubi s = d.simonSequence[k];
+			Wait(k == 0 ? 1 / 30f : .5f);
+			Assert.Equal((1, s.rstate), (Lit(d.map), d.map[s.x, s.y].rstate));
+		}
+		Wait(.5f);
+		Assert.Equal((false, 0), (Drawing.simonTurn, Lit(d.map)));
+		foreach (Cubi s in d.simonSequence) Tick(d, d.input[0][s.x, s.y]);
 		Assert.Equal(1, Game.roundsDone);
 	}
 
@@ -168,5 +178,14 @@ public class DrawingRulesTests : TestData
 		Assert.NotEqual(before, States());
 		Assert.Equal(before.OrderBy(s => s), States().OrderBy(s => s));
 		Assert.All(d.input[0].Cast<Cubi>(), c => Assert.Same(c, d.input[0][c.x, c.y]));
+	}
+
+	[Fact]
+	public void LarryTakesTheLeastExploredChunkWhenNoneWinsItsRoll()
+	{
+		Larry l = Larry.instance; // at level 0 a one-member chunk wins a quarter of its rolls
+		l.identify.chunks = new System.Collections.Generic.List<Larry_Identify.Chunk> { new Larry_Identify.Chunk { members = new System.Collections.Generic.List<Cubi> { new Cubi(2, 1, 0) } } };
+		for (int i = 0; i < 20; i++) l.explore.Enter(null);
+		Assert.Equal((2, 1), (l.curX, l.curY));
 	}
 }

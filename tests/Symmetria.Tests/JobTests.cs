@@ -16,7 +16,7 @@ public class JobTests : TestData
 	{
 		Console.SetOut(log);
 		Scenes.RegisterAll();
-		EngineHost.LoadScene(0);
+		pump.Run(() => EngineHost.LoadScene(0));
 	}
 
 	public override void Dispose()
@@ -25,16 +25,11 @@ public class JobTests : TestData
 		base.Dispose();
 	}
 
-	// the player's commands, a frame at a time with the SDKs' continuations run between frames; what they printed
+	// the player's commands, which run the SDKs' continuations between frames; what they printed
 	string Run(params string[] _lines)
 	{
 		int start = log.GetStringBuilder().Length;
-		foreach (string line in _lines)
-		{
-			string[] w = line.Split(' ');
-			int frames = w[0] == "wait" ? Mathf.RoundToInt(float.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) / Commands.frame) : 1;
-			for (int i = 0; i < frames; i++) pump.Run(() => Commands.Run(w[0] == "wait" ? "wait " + Commands.frame.ToString(System.Globalization.CultureInfo.InvariantCulture) : line, log));
-		}
+		foreach (string line in _lines) Commands.Run(line, log);
 		string output = log.ToString().Substring(start);
 		Assert.DoesNotMatch("(?m)^(error|unknown command): ", output);
 		return output;
@@ -75,7 +70,7 @@ public class JobTests : TestData
 	{
 		EngineHost.Reset();
 		Statics();
-		EngineHost.LoadScene(0);
+		pump.Run(() => EngineHost.LoadScene(0));
 	}
 
 	static bool Active(string _path) { return Commands.Find(_path).activeInHierarchy; }
@@ -229,7 +224,13 @@ public class JobTests : TestData
 		string end = Run("wait 50", "show");
 		Assert.Contains("Interface/survival/panel/score: Rounds: 4", end);
 		Assert.Contains("Interface/survival/panel/best: Best: 4", end);
+		Assert.Contains("Interface/survival/panel/record: New record!", end);
 		Assert.Contains("[games] score 4 on LEADERBOARD_ID", end);
+		Run("send Interface/survival Play", "wait 3");
+		for (int i = 0; i < 2; i++) { Solve(); Run("wait 1"); }
+		string below = Run("wait 50", "show");
+		Assert.Contains("Interface/survival/panel/score: Rounds: 2", below);
+		Assert.DoesNotContain("New record!", below);
 	}
 
 	[Fact]
@@ -279,18 +280,23 @@ public class JobTests : TestData
 		Assert.Contains("[games] leaderboard UI", links);
 		Assert.Contains("[games] achievements UI", links);
 		Restart();
-		Run("wait 2", "send Interface GoOptions", "wait 2");
+		Assert.DoesNotContain("[audio]", Run("wait 2", "send Interface GoOptions", "wait 2")); // sound and music are off: nothing is heard
 		foreach (string l in labels) Assert.Contains("Interface/optionsPanel/options/scroll/" + l, options());
 	}
 
 	[Fact]
-	public void Job11_PremiumPurchaseRefused()
+	public void Job11_PremiumPurchaseRefusedAndItsVideoClosesIt()
 	{
+		Menu();
+		Assert.Contains("[ads] rewarded video shown", Run("send Interface Purchase", "wait 1", "send Interface/premium SeeVideo", "wait 1"));
+		Assert.False(Active("Interface/premium"));
 		Campaign();
 		Run("send Interface RightFlechita", "wait 3");
 		Assert.Contains("Interface/premium/price: Unlock for <color=#ED2024>$1.99</color>", Run("send Interface Purchase", "wait 1", "show"));
 		Assert.Contains("Purchase failed", Run("send Interface/premium Purchase", "wait 1"));
-		Run("send Interface/premium Back", "wait 1");
+		Run("send Interface/premium SeeVideo", "wait 1");
+		Assert.False(Active("Interface/premium"));
+		Assert.Empty(EngineHost.exceptions);
 		Assert.False(Purchases.premium.content);
 		Assert.Matches("starsLeft\\d/box/count: 2 more gold stars needed", Show());
 	}
@@ -392,12 +398,38 @@ public class JobTests : TestData
 	}
 
 	[Fact]
-	public void Job18_LarrySolvesTheRounds()
+	public void Job18_LarryWinsALevelWhoseBoardsChangeSize()
 	{
-		Play(0, 3); // four rounds whose boards change size
-		Run("send Larry StartGame");
-		for (int i = 0; i < 300 && G.inGame; i++) Run("wait 1");
-		Assert.Equal((false, true, 4), (G.inGame, G.win, G.roundsDone));
+		Campaign();
+		Run("touch World/zones/slide/zone0/level(Clone)#0", "send Interface Tap", "wait 3", "send Larry StartGame");
+		for (int i = 0; i < 100 && G.inGame; i++) Run("wait 1");
+		Assert.Equal(("ari01", false, true, 3), (G.currentLevel.id, G.inGame, G.win, G.roundsDone));
 		Assert.Empty(EngineHost.exceptions);
+	}
+
+	[Fact]
+	public void Job19_RoundWithFewerBoardsWonWithOnlyTheNeededTaps()
+	{
+		Play(0, 6); // ari07: its third round has fewer boards than its second
+		for (int i = 0; i < 10 && G.inGame; i++) { Solve(); Run("wait 1"); }
+		Assert.Equal((false, true, 0), (G.inGame, G.win, G.errors));
+	}
+
+	[Fact]
+	public void Job20_WinsReachANewDeviceThroughTheCloud()
+	{
+		Campaign();
+		Run("touch World/zones/slide/zone0/level(Clone)#0", "send Interface Tap", "wait 3");
+		for (int i = 0; i < 3; i++) { Solve(); Run("wait 2"); }
+		Run("wait 10", "send Interface/result Continue", "wait 6", "send World/zones/slide/zone0/level(Clone)#1 Click", "wait 2", "send Interface/preLevel Continue", "wait 3");
+		for (int i = 0; i < 3; i++) { Solve(); Run("wait 2"); }
+		Run("wait 10", "send Interface/result Back true", "wait 900"); // the next unforced upload
+		string db = File.ReadAllText(Path.Combine(dir, "firebase-db.json"));
+		Assert.Matches("\"ari01\":\\{\"rounds\":3,.*\"ari02\":\\{\"rounds\":3,", db);
+		foreach (string f in Directory.GetFiles(dir)) File.Delete(f);
+		File.WriteAllText(Path.Combine(dir, "firebase-db.json"), db);
+		Restart();
+		Run("wait 10", "send World/menu Campaign", "wait 6");
+		Assert.True(Commands.Find("World/zones/slide/zone0/level(Clone)#2").GetComponent<ifcLevel>().interactable);
 	}
 }

@@ -2,8 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
-using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using SymmetriaNS;
@@ -16,7 +14,7 @@ public abstract class TestData : IDisposable
 	static readonly string resources = EngineHost.resourcesPath;
 	static readonly ISocialPlatform social = Social.Active;
 	protected readonly string dir = Path.Combine(Path.GetTempPath(), "symmetria-test-" + Guid.NewGuid().ToString("N"));
-	protected readonly Pump pump = new Pump();
+	protected readonly Pump pump = Commands.pump;
 
 	protected TestData()
 	{
@@ -91,26 +89,5 @@ public abstract class TestData : IDisposable
 		Game2.instance.currentLevel = _level;
 		Game2.instance.currentRound = _level == null ? null : _level.rounds[0];
 		return Game2.instance;
-	}
-}
-
-// Runs the task continuations that the game chains on the SDK stand-ins on the test thread, in order, until none is left.
-public class Pump : TaskScheduler
-{
-	readonly Queue<Task> queue = new Queue<Task>();
-	protected override void QueueTask(Task _task) { lock (queue) queue.Enqueue(_task); }
-	protected override bool TryExecuteTaskInline(Task _task, bool _queued) { return false; }
-	protected override IEnumerable<Task> GetScheduledTasks() { lock (queue) return queue.ToArray(); }
-
-	public void Run(Action _action)
-	{
-		Task.Factory.StartNew(_action, CancellationToken.None, TaskCreationOptions.None, this);
-		while (true)
-		{
-			Task t;
-			lock (queue) { if (queue.Count == 0) return; t = queue.Dequeue(); }
-			TryExecuteTask(t);
-			if (t.Exception != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(t.Exception.InnerException).Throw();
-		}
 	}
 }

@@ -109,12 +109,13 @@ public class Drawing {
 			return;
 		}
 		Cubi c = input[_inputIndex][_x, _y];
-		bool wasRight = c.rstate == Goal(_x, _y);
+		int goal = Goal(_x, _y);
+		bool wasRight = c.rstate == goal;
 		c.rstate = (c.rstate + 1) % (colorNum + 1);
 		// a tap that steps toward the model's colour is no error; one on a right cell, or that fills an empty model cell, is
-		if (c.rstate == Goal(_x, _y)) {
+		if (c.rstate == goal) {
 			sPoints++;
-		} else if (wasRight || Goal(_x, _y) == 0) {
+		} else if (wasRight || goal == 0) {
 			Game2.instance.Error();
 		}
 		if (c.rstate != 0 && mines.Exists(m => m.x == _x && m.y == _y)) {
@@ -157,8 +158,11 @@ public class Drawing {
 
 	// the state a cell must reach: the model's, or in a Simon round the pattern, which the model shows only in turn
 	int Goal(int _x, int _y) {
+		if (gameplay != GamePlay.Simon) {
+			return map[_x, _y].rstate;
+		}
 		Cubi s = simonSequence.Find(c => c.x == _x && c.y == _y);
-		return gameplay != GamePlay.Simon ? map[_x, _y].rstate : s == null ? 0 : s.rstate;
+		return s == null ? 0 : s.rstate;
 	}
 
 	public bool CheckFinished() {

@@ -42,6 +42,14 @@ public class JobTests : TestData
 	string Campaign() { return Run("wait 2", "send World/menu Campaign", "wait 6"); }
 	string Play(int _zone, int _k) { Campaign(); return Run("send World/zones/slide/zone" + _zone + "/level(Clone)#" + _k + " Click", "wait 2", "send Interface/preLevel Continue", "wait 3"); }
 
+	// the first level, opened from its button on the map (it has no pre-level popup), won round by round with the needed taps
+	void WinFirstLevel()
+	{
+		Campaign();
+		Run("touch World/zones/slide/zone0/level(Clone)#0", "send Interface Tap", "wait 3");
+		for (int i = 0; i < 3; i++) { Solve(); Run("wait 2"); }
+	}
+
 	// taps the cells of the input boards (or of one board) that differ from the model, again while some taps find the board still turning in
 	void Solve(int _board = -1)
 	{
@@ -323,9 +331,7 @@ public class JobTests : TestData
 		string rate = Run("send Interface GoOptions", "wait 2", "send Interface/optionsPanel/options OpenRatePage", "wait 1", "show");
 		Assert.Contains("Interface/rate/title: Rate us", rate);
 		Assert.Contains("OpenURL: market://details?id=", Run("send Interface/rate Rate", "wait 1"));
-		Campaign();
-		Run("touch World/zones/slide/zone0/level(Clone)#0", "send Interface Tap", "wait 3");
-		for (int i = 0; i < 3; i++) { Solve(); Run("wait 2"); }
+		WinFirstLevel();
 		Assert.Matches("Interface/result/nova/message: You beat \\d+% of players! Share it\\?", Run("wait 10", "show"));
 		Assert.Matches("\\[share\\] .+\\| https://play.google.com/store/apps/details\\?id=", Run("send Interface/result/nova Tap", "wait 1"));
 	}
@@ -371,9 +377,7 @@ public class JobTests : TestData
 	[Fact]
 	public void Job16_ProgressKeptAcrossRestart()
 	{
-		Campaign();
-		Run("touch World/zones/slide/zone0/level(Clone)#0", "send Interface Tap", "wait 3");
-		for (int i = 0; i < 3; i++) { Solve(); Run("wait 2"); }
+		WinFirstLevel();
 		Run("wait 10");
 		float best = Profile.currentProfile.records[0].time;
 		Run("send Interface/result Back", "wait 3", "send Interface GoOptions", "wait 2", "send Interface/optionsPanel/options Music");
@@ -418,9 +422,7 @@ public class JobTests : TestData
 	[Fact]
 	public void Job20_WinsReachANewDeviceThroughTheCloud()
 	{
-		Campaign();
-		Run("touch World/zones/slide/zone0/level(Clone)#0", "send Interface Tap", "wait 3");
-		for (int i = 0; i < 3; i++) { Solve(); Run("wait 2"); }
+		WinFirstLevel();
 		Run("wait 10", "send Interface/result Continue", "wait 6", "send World/zones/slide/zone0/level(Clone)#1 Click", "wait 2", "send Interface/preLevel Continue", "wait 3");
 		for (int i = 0; i < 3; i++) { Solve(); Run("wait 2"); }
 		Run("wait 10", "send Interface/result Back true", "wait 900"); // the next unforced upload

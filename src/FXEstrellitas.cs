@@ -204,7 +204,7 @@ public class FXEstrellitas : MonoBehaviour {
             cc.life = cc.totalLife;
         localStars.Add(cc);
 
-        if(Interface.instance.zoneScreen && Zone.ZoneFinished(Interface.instance.currentZone))
+        if(Interface.instance != null && Interface.instance.zoneScreen && Zone.ZoneFinished(Interface.instance.currentZone))
                     cc.sprRenderer.color = colors[Random.Range(0 , colors.Length)];
                     else
                     cc.sprRenderer.color = colors[0];

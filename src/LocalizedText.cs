@@ -50,7 +50,7 @@ public class LocalizedText : MonoBehaviour {
 		if (id >= 0) {
 			string source = string.Empty;
 			if (capitalized) {
-				source = Localization.GetCapitalized(id, capitalizedSize, capitalizedSP);
+				source = Localization.GetCapitalized(id, capitalizedSize, capitalizedSP, index);
 			} else {
 				source = Localization.GetText(index, id);
 			}

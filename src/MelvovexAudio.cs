@@ -168,7 +168,7 @@ public class MelvovexAudio : MonoBehaviour {
 				{
 					instances[i].AudioUpdate(_deltaTime);
 				}
-				else
+				if (!instances[i].source.enabled)
 				{
 					instances.RemoveAt(i);
 				}
@@ -247,7 +247,7 @@ public class MelvovexAudio : MonoBehaviour {
 		}
 
 		public void StartSound(float _pan, float _volume, float _pitch, string _trigger) {
-			if (template.NeedGameOBject(_pitch))
+			if (template.NeedGameOBject(_pitch) || template.GetPan(_pan) != 0)
 			{
 				if (template.loop)
 				{

@@ -40,6 +40,7 @@ public class MelvovexAudioInstance : MonoBehaviour {
 
 		fadeout = 0;
 		fadein = 0;
+		delay = 0;
 
 		int limit = (template.extraTriggers)? template.triggers.Count : 1;
 		for (int i = 0; i < limit; i++)
@@ -86,7 +87,7 @@ public class MelvovexAudioInstance : MonoBehaviour {
 			if (refade)
 			{
 				max_fadein = refadeTime;
-				fadein = fadeout/max_fadeout*max_fadein;
+				fadein = (1 - fadeout/max_fadeout)*max_fadein;
 			}
 			
 			fadeout = 0;

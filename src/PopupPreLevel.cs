@@ -197,7 +197,7 @@ public class PopupPreLevel : PopUp {
         var sec = Mathf.FloorToInt(_seconds%60);
         string _time = sec.ToString() + " seconds";
         if (min>0) {
-            _time = min.ToString() + (sec>0 ? ":" + sec.ToString() : string.Empty) + " minute" + ((min>1 || sec>0) ? "s" : string.Empty);
+            _time = min.ToString() + (sec>0 ? ":" + sec.ToString("00") : string.Empty) + " minute" + ((min>1 || sec>0) ? "s" : string.Empty);
         }
         return _time;
     }

@@ -772,6 +772,12 @@ public static class Analytics
             case OptionsButtons.Lefty:
                 send += "Lefty";
                 break;
+            case OptionsButtons.NoTime:
+                send += "NoTime";
+                break;
+            case OptionsButtons.Portuguese:
+                send += "Portuguese";
+                break;
             }
 			GameAnalytics.NewDesignEvent(send);
 			optionsButton.SetValue(true, false);

@@ -21,10 +21,18 @@ public static class CloudSave {
 	public static bool processing = false;
 		
 	public static AS_MySQLField cartesianSave;
+	private static string password;	//random per install, never the player id
 
 	public static void Init() {
 		account = new AS_AccountInfo();
 		id = SecPlayerPrefs.SecurePlayerPrefs.GetInt("dbid", -1);
+		password = SecPlayerPrefs.SecurePlayerPrefs.GetString("dbpassword", string.Empty);
+		if(password.Length == 0) {
+			byte[] secret = new byte[16];
+			System.Security.Cryptography.RandomNumberGenerator.Create().GetBytes(secret);
+			password = BitConverter.ToString(secret).Replace("-", string.Empty);
+			SecPlayerPrefs.SecurePlayerPrefs.SetString("dbpassword", password);
+		}
 	}
 
 	public static void SetDBId(int _id) {
@@ -51,7 +59,7 @@ public static class CloudSave {
 			if(string.IsNullOrEmpty(lastId) || lastId.Length <= 5) lastId = SaveCentral.currentID;
 			if(!string.IsNullOrEmpty(lastId) && lastId.Length > 5) {
 				hasAttempted = true;
-				Login(lastId, lastId);
+				Login(lastId, password);
 			}
 			attempt = 10;
 		}
@@ -128,7 +136,7 @@ public static class CloudSave {
 		} else {
 			Debug.Log("REGISTERED");
 			Debug.Log(account.customInfo.entryGame);
-			Login(lastId, lastId);
+			Login(lastId, password);
 		}
 	}
 	
@@ -141,7 +149,7 @@ public static class CloudSave {
 			foreach(AS_MySQLField field in account.fields) {
 				if(field.name.ToLower() == "id" | field.name.ToLower() == "custominfo" | field.name.ToLower() == "isactive") continue;
 				if(field.name.ToLower().Contains("username")) field.stringValue = lastId;
-				if(field.name.ToLower().Contains("password")) field.stringValue = lastId;
+				if(field.name.ToLower().Contains("password")) field.stringValue = password;
 				if(field.name.ToLower().Contains("cartesian")) cartesianSave = field;
 			}
 			AS_MySQLFieldMethods.TryToRegister(account, RegistrationAttempted);
@@ -167,6 +175,7 @@ public static class CloudSave {
 				if(field.name.ToLower().Contains("cartesian")) cartesianSave = field;
 			}
 			lastTime = Time.time;
+			SetProcessing(false, true);
 		}
 	}
 }

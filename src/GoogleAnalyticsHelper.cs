@@ -35,7 +35,7 @@ public static class GoogleAnalyticsHelper
 
 		// __utmz
 		string c_source = "utmcsr" + utma_equal + "(direct)" + utma_and + "utmccn" + utma_equal + "(direct)" + utma_and + "utmcmd" + utma_equal + "(none)" + WWW.EscapeURL(";");
-		string utmz = RANDOM + "." + UTMTIME + "2.2.2." + c_source;
+		string utmz = RANDOM + "." + UTMTIME + ".2.2.2." + c_source;
 
 		if (page.Length == 0)
 			page = Application.loadedLevelName;
@@ -53,7 +53,7 @@ public static class GoogleAnalyticsHelper
 		requestParams.Add("utmdt", WWW.EscapeURL(page));
 		requestParams.Add("utmhid", RANDOM_ID.ToString());
 		requestParams.Add("utmr", "-");
-		requestParams.Add("utmp", page);
+		requestParams.Add("utmp", WWW.EscapeURL(page));
 		requestParams.Add("utmac", GoogleAnalyticsHelper.accountid);
 		requestParams.Add("utmcc", "__utma" + utma_equal + utma + "__utmz" + utma_equal + utmz);
 		if (category.Length > 0 && action.Length > 0)
@@ -63,7 +63,7 @@ public static class GoogleAnalyticsHelper
 				t += "*" + opt_label + ")(" + opt_value.ToString() + ")";
 			else
 				t += ")";
-			requestParams.Add("utme", t);
+			requestParams.Add("utme", WWW.EscapeURL(t));
 
 			requestParams.Add("utmt", "event");
 		}
@@ -89,8 +89,8 @@ public static class GoogleAnalyticsHelper
 
 	private static long GetEpochTime()
 	{
-		System.DateTime d1 = System.DateTime.Now;
-		System.DateTime d2 = System.Convert.ToDateTime("1/1/1970 0:00:00 AM");
+		System.DateTime d1 = System.DateTime.UtcNow;
+		System.DateTime d2 = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 		System.TimeSpan ts = d1.Subtract(d2);
 		long tse = ((ts.Days * 24 + ts.Hours) * 60 + ts.Minutes) * 60 + ts.Seconds;
 		return tse;

@@ -6,12 +6,14 @@ public static class Identifier
     {
         get
         {
-			AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-			AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity");
-			AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
-			AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
-			string id = secure.CallStatic<string>("getString", contentResolver, "android_id");
-			return id;
+			using (AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+			using (AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity"))
+			using (AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver"))
+			using (AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure"))
+			{
+				string id = secure.CallStatic<string>("getString", contentResolver, "android_id");
+				return id;
+			}
         }
     }
 }

@@ -229,6 +229,7 @@ public class PrefRecord : Pref
         m_averageBase = 0f;
         m_tries = 0;
         m_triesBase = 0;
+        m_unlockedHints = 0;
         
         base.Erase();
     }

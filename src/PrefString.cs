@@ -86,7 +86,7 @@ public class PrefString : Pref {
 
     public override int Merge(object _value, bool _override = false)
     {
-        string _v = WWW.UnEscapeURL((string)_value);
+        string _v = (string)_value;
 
         if (_override || merge == MergeType.Server)
         {

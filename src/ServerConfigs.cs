@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Firebase.RemoteConfig;
+using Firebase.Extensions;
 
 
 public static class ServerConfigs {
@@ -136,7 +137,7 @@ public static class ServerConfigs {
             // The same interval is passed as the cache expiration, so cached values younger than
             // it may be returned instead of a new request being made.
             var fetchTask = FirebaseRemoteConfig.FetchAsync(TimeSpan.FromMinutes(minutesInterval));
-            fetchTask.ContinueWith(FetchComplete);
+            fetchTask.ContinueWithOnMainThread(FetchComplete);
         }
     }
 

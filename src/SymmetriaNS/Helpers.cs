@@ -10,12 +10,13 @@ namespace SymmetriaNS {
     public static class Helpers {
         public static string uniqueID {
             get {
-                AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-                AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity");
-                AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
-                AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
-                string deviceID = secure.CallStatic<string>("getString", contentResolver, "android_id");
-                return deviceID;
+                using (AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+                using (AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity"))
+                using (AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver"))
+                using (AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure")) {
+                    string deviceID = secure.CallStatic<string>("getString", contentResolver, "android_id");
+                    return deviceID;
+                }
             }
         }
 

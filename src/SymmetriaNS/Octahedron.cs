@@ -15,6 +15,7 @@ namespace SymmetriaNS {
     using Firebase.Auth;
     using Firebase.Unity.Editor;
     using Firebase.Database;
+    using Firebase.Extensions;
 
     using System;
     using System.Collections;
@@ -119,7 +120,7 @@ namespace SymmetriaNS {
                 logging = true;
                 // The continuation clears logging on every outcome; a cancelled or failed attempt
                 // leaves logged false, so the next Check or Initialize tries again.
-                auth.SignInAnonymouslyAsync().ContinueWith(task => {
+                auth.SignInAnonymouslyAsync().ContinueWithOnMainThread(task => {
                     logging = false;
                     if (task.IsCanceled) {
                         Debug.LogError("SignInAnonymouslyAsync was canceled.");
@@ -252,8 +253,8 @@ namespace SymmetriaNS {
         static void CheckDevice() {
             if (!string.IsNullOrEmpty(id.content)) {
                 if (!registeredDevice.content) {
-                    FirebaseDatabase.DefaultInstance.GetReference("users").Child(id.content).Child("devices").GetValueAsync().ContinueWith(task => {
-                        if (task.IsCompleted) {
+                    FirebaseDatabase.DefaultInstance.GetReference("users").Child(id.content).Child("devices").GetValueAsync().ContinueWithOnMainThread(task => {
+                        if (!task.IsFaulted) {
                             bool found = false;
                             DataSnapshot snap = task.Result;
 							foreach (DataSnapshot child in snap.Children) {
@@ -268,7 +269,7 @@ namespace SymmetriaNS {
                                 // child is written.
                                 dict["/users/" + id.content + "/devices/" + Identifier.unique] = DateTime.UtcNow.ToString();
 
-                                reference.UpdateChildrenAsync(dict).ContinueWith(task2 => {
+                                reference.UpdateChildrenAsync(dict).ContinueWithOnMainThread(task2 => {
                                     if (!task2.IsFaulted) {
                                         registeredDevice.SetValue(true);
                                     }
@@ -287,7 +288,7 @@ namespace SymmetriaNS {
         /// </summary>
         static void MakeID() {
             if (!string.IsNullOrEmpty(Ranking.id)) {
-                FirebaseDatabase.DefaultInstance.GetReference("references").Child(Ranking.id).GetValueAsync().ContinueWith(task => {
+                FirebaseDatabase.DefaultInstance.GetReference("references").Child(Ranking.id).GetValueAsync().ContinueWithOnMainThread(task => {
                     if (task.IsFaulted) {
                         SetProcessing(false, false);
                     } else if (task.IsCompleted) {
@@ -309,13 +310,13 @@ namespace SymmetriaNS {
             // here.
             string savedID = reference.Child("users").Push().Key;
             id.SetValue(savedID);
-            gc_id.SetValue(savedID);
+            gc_id.SetValue(Ranking.id);
 
             Dictionary<string, object> dict = new Dictionary<string, object>();
             // Maps Ranking.id to the new ID so MakeID finds it on later runs.
             dict["/references/" + Ranking.id] = savedID;
 
-            reference.UpdateChildrenAsync(dict).ContinueWith(task => {
+            reference.UpdateChildrenAsync(dict).ContinueWithOnMainThread(task => {
                 if (!task.IsFaulted) {
                     Synchronize();
                     // CheckDevice now sees a non-empty id and can register this device.
@@ -329,8 +330,8 @@ namespace SymmetriaNS {
         /// <summary>
         /// Builds one multi-path update. Null values for the '?' and '!' children present in the
         /// given snapshot delete them, then each registered pref adds its own paths under
-        /// users/&lt;id&gt;/symmetria/. The run is ended as a success whatever the task outcome,
-        /// while SaveCentral.EndedUpload receives task.IsCompleted.
+        /// users/&lt;id&gt;/symmetria/. The run is ended as a success unless the task faulted,
+        /// and SaveCentral.EndedUpload receives the same outcome.
         /// </summary>
         public static void Upload(DataSnapshot _data = null) {
             Debug.Log("OCTAHEDRON UPLOAD");
@@ -348,10 +349,10 @@ namespace SymmetriaNS {
                 pref.UploadReq(dict, "/users/" + id.content + "/" + game + "/");
             }
 						
-            reference.UpdateChildrenAsync(dict).ContinueWith((task) => {
+            reference.UpdateChildrenAsync(dict).ContinueWithOnMainThread((task) => {
                 Debug.Log("OCTAHEDRON UPLOADED");
-                SetProcessing(false, true);
-                SaveCentral.EndedUpload(task.IsCompleted);
+                SetProcessing(false, !task.IsFaulted);
+                SaveCentral.EndedUpload(!task.IsFaulted);
             });
         }
 
@@ -360,8 +361,8 @@ namespace SymmetriaNS {
         /// counters differ.
         /// </summary>
         static void Synchronize() {
-            FirebaseDatabase.DefaultInstance.GetReference("users").Child(id.content).Child(game).Child("saveCountServer").GetValueAsync().ContinueWith(task => {
-                if (task.IsCompleted) {
+            FirebaseDatabase.DefaultInstance.GetReference("users").Child(id.content).Child(game).Child("saveCountServer").GetValueAsync().ContinueWithOnMainThread(task => {
+                if (!task.IsFaulted) {
 					// -1 marks a missing server counter.
 					int num = -1;
 					if (task.Result != null && task.Result.Value != null) {
@@ -374,8 +375,8 @@ namespace SymmetriaNS {
                     if (SaveCentral.saveCount.content != num) {
                         Debug.Log("OCTAHEDRON DIFF");
 
-                        FirebaseDatabase.DefaultInstance.GetReference("users").Child(id.content).Child(game).GetValueAsync().ContinueWith(task2 => {
-                            if (task2.IsCompleted) {
+                        FirebaseDatabase.DefaultInstance.GetReference("users").Child(id.content).Child(game).GetValueAsync().ContinueWithOnMainThread(task2 => {
+                            if (!task2.IsFaulted) {
                                 Debug.Log("OCTAHEDRON MERGE");
                                 SaveCentral.Merge(task2.Result);
                             }  else {

@@ -14,10 +14,11 @@ namespace UnityEngine
 		public static string UnEscapeURL(string s) { return s == null ? null : Uri.UnescapeDataString(s.Replace('+', ' ')); }
 	}
 
-	public class AndroidJavaObject
+	public class AndroidJavaObject : IDisposable
 	{
 		static string s_DeviceId;
 		internal AndroidJavaObject() { }
+		public void Dispose() { }
 
 		public T Call<T>(string methodName, params object[] args) { return Answer<T>(methodName, args); }
 		public T GetStatic<T>(string fieldName) { return Answer<T>(fieldName, null); }

@@ -1,4 +1,4 @@
-// Rules of the cloud save (Octahedron's sync runs, SaveCentral's merge and upload) and of the remote config's fetches.
+// Rules of the cloud save (Octahedron's sync runs, SaveCentral's merge and upload, CloudSave's account login) and of the remote config's fetches.
 using System.Collections.Generic;
 using System.IO;
 using Firebase.Database;
@@ -85,6 +85,20 @@ public class CloudTests : TestData
 		SetDb(Node("saveCountServer"), 20L);
 		Assert.True(Sync());
 		Assert.Equal((-1, 0, null), (SaveCentral.GetInt("level"), p.records[0].rounds, Db(Node("?"))));
+	}
+
+	[Fact]
+	public void AccountLoginRegistersWithAPasswordOfItsOwnAndEndsAsASuccess()
+	{
+		Data(script);
+		Ranking.Authenticate(ok => { });
+		bool? result = null;
+		pump.Run(() => CloudSave.Check(true, ok => result = ok));
+		for (int i = 0; i < 5; i++) pump.Run(() => EngineHost.Step(1 / 30f));
+		// no account yet: it is registered under the games id, logged in and its info downloaded, well before the 60 s watchdog
+		Assert.Equal((true, false), (result, CloudSave.processing));
+		Assert.Equal(Ranking.id, Db("as_accounts/" + CloudSave.id + "/username"));
+		Assert.NotEqual(Ranking.id, Db("as_accounts/" + CloudSave.id + "/password"));
 	}
 
 	[Fact]

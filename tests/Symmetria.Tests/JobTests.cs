@@ -1,5 +1,6 @@
 // One test per job of the player (issue 8): the game started and played through the player's scenes and commands.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -390,7 +391,12 @@ public class JobTests : TestData
 	[Fact]
 	public void Job17_NotificationsAnalyticsAndAudioPrinted()
 	{
-		string start = Menu();
+		// on a phone set to Arabic (Saudi Arabia), whose calendar is not the Gregorian one
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("ar-SA");
+		string start;
+		try { start = Menu(); } finally { CultureInfo.CurrentCulture = culture; }
+		Assert.Empty(EngineHost.exceptions);
 		Assert.Matches("\\[notification\\] scheduled #101 in \\d+ s: ", start);
 		Assert.Contains("[analytics] design event Primer:Testigo", start);
 		Assert.Contains("[audio] play music", start);

@@ -27,7 +27,7 @@ public static class ArchlevelLevel
     /// Resources path of the bundled fallback script, loaded as a TextAsset when the remote value
     /// is empty.
     /// </summary>
-    public const string localpath = "Archlevel\\data";
+    public const string localpath = "Archlevel/data";
 
     const int backend_version = 3;
     static string cachedRaw = null;
@@ -447,9 +447,9 @@ public static class ArchlevelLevel
     }
     static float GetFloat(string _s, float _default) {
         float n = _default;
-        // float.TryParse here follows the current culture, so the decimal separator it expects
-        // depends on the device locale.
-        if( float.TryParse(_s, out n) ) {
+        // float.TryParse here reads the invariant culture, so the script's dot decimals parse the
+        // same whatever the device locale.
+        if( float.TryParse(_s, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out n) ) {
             return n;
         }
         return _default;

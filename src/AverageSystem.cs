@@ -71,7 +71,7 @@ public class AverageSystem : MonoBehaviour {
 			float avg = GetAverage("survival");
 			float max = 2;
 			float avgValue = 0.5f/(avg/max);
-			return curve.Evaluate(Mathf.Clamp((_time*avgValue)/max, 0, 1));
+			return curveSurvival.Evaluate(Mathf.Clamp((_time*avgValue)/max, 0, 1));
 		}
 	}
 
@@ -82,7 +82,7 @@ public class AverageSystem : MonoBehaviour {
 			averages = new Dictionary<string, float>(120);
 			for(int i = 0; i < result.Length-1; i+=2) {
 				float av = 0;
-				float.TryParse(result[i+1], out av);
+				float.TryParse(result[i+1], System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out av);
 				if(averages.ContainsKey(result[i])) averages[result[i]] = av;
 				else averages.Add(result[i], av);
 			}

@@ -185,6 +185,7 @@ public class DrawingInstance : MonoBehaviour
 
     public void Clean()
     {
+        if (holder != null) Destroy(holder.gameObject);
         holder = null;
         reveal = false;
         if (instances != null)
@@ -782,6 +783,8 @@ public class DrawingInstance : MonoBehaviour
         {
             pos = new Vector3(holder.position.x, holder.position.y + height / 2f + offset, 0);
         }
+        line = (GameObject)Instantiate(this.line, pos, Quaternion.identity);
+        line.transform.localScale = new Vector3(width + offset * 2, lWidth, 1f);
         line.transform.rotation = Quaternion.Euler(0, 0, position.position == Sym.Position.Up ? 180 : 0);
         line.transform.SetParent(this.holder, true);
         recover.Add(line);

@@ -624,7 +624,7 @@ public class Game2 : MonoBehaviour {
 			ExitLoseAnim.DoStep(Time.deltaTime);
 		}
 		if (inTimeout) {
-			if (!inGame || levelTime <= 0 || time > 0.1f * levelTime) {
+			if (!inGame || maxTime <= 0 || time > 0.1f * maxTime) {
 				MelvovexAudio.WEvent("timeout_end", 0, 1, 1);
 				inTimeout = false;
 			}
@@ -649,7 +649,7 @@ public class Game2 : MonoBehaviour {
 		if (inGame && time > 0 && timerunning && !Options.notime.content) {
 			float temp = time;
 			time -= Time.deltaTime;
-			if (temp > 0.1f * levelTime && time <= 0.1f * levelTime) {
+			if (temp > 0.1f * maxTime && time <= 0.1f * maxTime) {
 				MelvovexAudio.WEvent("timeout_start", 0, 1, 1);
 				inTimeout = true;
 			}

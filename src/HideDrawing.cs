@@ -79,7 +79,7 @@ public class HideDrawing : MonoBehaviour
     {
         if (_minimal)
         {
-            for (int i = 0; i < widthBrush; i++)
+            for (int i = 0; i < Mathf.Min(widthBrush, heightBrush); i++)
             {
                 int a = Mathf.FloorToInt(widthBrush * 0.5f); int j = i;
                 int b = i; int k = i;
@@ -87,16 +87,16 @@ public class HideDrawing : MonoBehaviour
                 int y1 = _y - (j - Mathf.FloorToInt(heightBrush * 0.5f));
                 int x2 = _x - (b - Mathf.FloorToInt(widthBrush * 0.5f));
                 int y2 = _y - (k - Mathf.FloorToInt(heightBrush * 0.5f));
-                if (y1 > 0 && y1 < height)
+                if (y1 >= 0 && y1 < height)
                 {
-                    if (x1 > 0 && x1 < width)
+                    if (x1 >= 0 && x1 < width)
                     {
                         pixels[x1 + width * y1].a = Mathf.Min(pixels[x1 + width * y1].a, brushPixels[a + widthBrush * j].a);
                     }
                 }
-                if (y2 > 0 && y2 < height)
+                if (y2 >= 0 && y2 < height)
                 {
-                    if (x2 > 0 && x2 < width)
+                    if (x2 >= 0 && x2 < width)
                     {
                         pixels[x2 + width * y2].a = Mathf.Min(pixels[x2 + width * y2].a, brushPixels[b + widthBrush * k].a);
                     }
@@ -111,16 +111,16 @@ public class HideDrawing : MonoBehaviour
                 int y1 = _y - (b - Mathf.FloorToInt(heightBrush * 0.5f));
                 int x2 = _x - (c - Mathf.FloorToInt(widthBrush * 0.5f));
                 int y2 = _y - (d - Mathf.FloorToInt(heightBrush * 0.5f));
-                if (y1 > 0 && y1 < height)
+                if (y1 >= 0 && y1 < height)
                 {
-                    if (x1 > 0 && x1 < width)
+                    if (x1 >= 0 && x1 < width)
                     {
                         pixels[x1 + width * y1].a = Mathf.Min(pixels[x1 + width * y1].a, brushPixels[a + widthBrush * b].a);
                     }
                 }
-                if (y2 > 0 && y2 < height)
+                if (y2 >= 0 && y2 < height)
                 {
-                    if (x2 > 0 && x2 < width)
+                    if (x2 >= 0 && x2 < width)
                     {
                         pixels[x2 + width * y2].a = Mathf.Min(pixels[x2 + width * y2].a, brushPixels[c + widthBrush * d].a);
                     }
@@ -135,9 +135,9 @@ public class HideDrawing : MonoBehaviour
                 int _ty = i / widthBrush;
                 int x = _x - (_tx - Mathf.FloorToInt(widthBrush * 0.5f));
                 int y = _y - (_ty - Mathf.FloorToInt(heightBrush * 0.5f));
-                if (y > 0 && y < height)
+                if (y >= 0 && y < height)
                 {
-                    if (x > 0 && x < width)
+                    if (x >= 0 && x < width)
                     {
                         pixels[x + width * y].a = Mathf.Min(pixels[x + width * y].a, brushPixels[i].a);
                     }

@@ -141,11 +141,11 @@ public class Larry : MonoBehaviour
 
 	public void StopGame(bool _win)
 	{
-		// A win lowers level by one only while it is above 0; every other case takes the else
-		// branch and adds one, clamped to maxLevel.
-		if(_win && level > 0)
+		// A win lowers level by one, never below 0; a loss takes the else branch and adds one,
+		// clamped to maxLevel.
+		if(_win)
 		{
-			level = level - 1.0f;
+			level = Mathf.Max(level - 1.0f, 0.0f);
 		}
 		else
 		{

@@ -35,15 +35,15 @@ public class Larry_Explore : LarryState
 		for(int i = 0; i < Larry.instance.identify.chunks.Count && !forceExit; i++)
 		{
 			int rand = Random.Range(0, _chunks.Count);
-			Larry_Identify.Chunk _c = Larry.instance.identify.chunks[rand];
+			Larry_Identify.Chunk _c = _chunks[rand];
 			// A one-member chunk passes only on a roll that rises from 25% at level 0 to always at
 			// level 10.
 			if(_c.members.Count > 1 || Larry.instance.DoRoll(0.25f, 1.0f))
 			{
 				if(_min + 2 >= _c.explored)
 				{
-					_chunk = rand;
-					Larry.instance.identify.chunks[rand].explored++;
+					_chunk = Larry.instance.identify.chunks.IndexOf(_c);
+					Larry.instance.identify.chunks[_chunk].explored++;
 					forceExit = true;
 				}
 			}

@@ -157,11 +157,11 @@ public class Record
             timeDelta = 0f;
         }
 
-        if(_rounds > _rounds2 || (_rounds == _rounds2 && timeDelta < 0f) || (_rounds == _rounds2 && _time == _time2 && _errors < _errors2))
+        if(_rounds > _rounds2 || (_rounds == _rounds2 && timeDelta < 0f) || (_rounds == _rounds2 && timeDelta == 0f && _errors < _errors2))
         {
             ret = RecordSyncResult.BestNew;
         }
-        else if(_rounds < _rounds2 || (_rounds == _rounds2 && timeDelta > 0f) || (_rounds == _rounds2 && _time == _time2 && _errors > _errors2))
+        else if(_rounds < _rounds2 || (_rounds == _rounds2 && timeDelta > 0f) || (_rounds == _rounds2 && timeDelta == 0f && _errors > _errors2))
         {
             ret = RecordSyncResult.BestPrev;
         }

@@ -90,7 +90,7 @@ public class Round {
 			playW,
 			playH,
 			dens,	
-			symmetry);
+			symmetry) {roundTime = playTime};
 		return r2;
 	}
 

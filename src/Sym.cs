@@ -295,7 +295,9 @@ public class Sym
 	{
 		if (Game2.instance == null)
 		{
-			return CheckLefty(possiblePositions[0]);
+			position = CheckLefty(possiblePositions[0]);
+			isVertical =  GetVertical( symmetry, position, isVertical );
+			return position;
 		}
 
 		int ranPosit =  Random.Range( 0, possiblePositions.Count ); 

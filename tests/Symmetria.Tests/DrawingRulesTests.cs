@@ -181,11 +181,15 @@ public class DrawingRulesTests : TestData
 	}
 
 	[Fact]
-	public void LarryTakesTheLeastExploredChunkWhenNoneWinsItsRoll()
+	public void LarryReachesTheLastChunkAndTakesTheLeastExploredWhenNoneWinsItsRoll()
 	{
 		Larry l = Larry.instance; // at level 0 a one-member chunk wins a quarter of its rolls
 		l.identify.chunks = new System.Collections.Generic.List<Larry_Identify.Chunk> { new Larry_Identify.Chunk { members = new System.Collections.Generic.List<Cubi> { new Cubi(2, 1, 0) } } };
 		for (int i = 0; i < 20; i++) l.explore.Enter(null);
 		Assert.Equal((2, 1), (l.curX, l.curY));
+		// nine chunks explored far more than the last one: only the last may be taken, and each visit counts
+		l.identify.chunks = Enumerable.Range(0, 10).Select(i => new Larry_Identify.Chunk { explored = i < 9 ? 9 : 0, members = new System.Collections.Generic.List<Cubi> { new Cubi(i, 0, 0), new Cubi(i, 1, 0) } }).ToList();
+		for (int i = 0; i < 6; i++) l.explore.Enter(null);
+		Assert.Equal((9, 6), (l.curX, l.identify.chunks[9].explored));
 	}
 }

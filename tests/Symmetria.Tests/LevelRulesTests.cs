@@ -1,4 +1,5 @@
 // Rules of the level script, boards, stars, times, densities and rounds.
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -7,7 +8,7 @@ using D = Sym.Display;
 
 public class LevelRulesTests : TestData
 {
-	const string script = "junk lv|A r|3|5|7|40|1|1 1|2 r|0|4|6|30|2|0 3 st|60|40|30 sk|25 c|3 l|2|4 bo|3|4|6 nu|-5|5 rj|4 qu m|2 go|r go|p"
+	const string script = "junk lv|A r|3|5|7|40|1|1 1|2 r|0|4|6|30|2|0 3 st|60|40|32.5 sk|25 c|3 l|2|4 bo|3|4|6 nu|-5|5 rj|4 qu m|2 go|r go|p"
 		+ " lv|B r|x|x|x|x|x|x x sr|x|x|x sk|x c|x l|x|x ta|x bo|x|x|x nu|x|x rj|x m|x go|v go|i"
 		+ " lv|survival r|0|6|8|30|0|1 1|2|3|4 su|20|6|40"
 		+ " lv|C r|0|4|6|30|0|1 1 su|20|6|40 sr|3|6|9 dl|30|45|60 other|entry lv|D r|0|4|6|40|0|1 1 su|x|x|x dl|x|x|x tu m|3";
@@ -18,8 +19,10 @@ public class LevelRulesTests : TestData
 	public void ScriptGivesEachEntryKindItsValuesAndDefaults()
 	{
 		Resource("Archlevel/data.txt", script.Replace(' ', '\t'));
-		Level.Initialize();
-		ArchlevelLevel.Initialize();
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("es-ES"); // a phone whose decimals take a comma
+		try { Level.Initialize(); ArchlevelLevel.Initialize(); }
+		finally { CultureInfo.CurrentCulture = culture; }
 		Assert.Equal("A B C D", string.Join(" ", Level.levels.Select(l => l.id + (l.index == Level.levels.IndexOf(l) ? "" : "!"))));
 		Assert.Equal("survival", Game2.serverSurvival.id);
 		Assert.Equal(Level.Sequencer.Survival, Game2.serverSurvival.sequencer);
@@ -28,8 +31,8 @@ public class LevelRulesTests : TestData
 		Round a0 = a.rounds[0], a1 = a.rounds[1], b0 = b.rounds[0];
 		Assert.Equal(2, a.rounds.Count);
 		Assert.Equal((Drawing.GamePlay.Ejercito, 5, 7, .4f, D.Line, true, "Up Down"), (a0.gameplay, a0.tWidth, a0.tHeight, a0.density, a0.pattern.symmetry, a0.pattern.isVertical, string.Join(" ", a0.pattern.possiblePositions)));
-		Assert.Equal((D.Quad, false, "Left"), (a1.pattern.symmetry, a1.pattern.isVertical, string.Join(" ", a1.pattern.possiblePositions)));
-		Assert.Equal(new[] { 60f, 40, 30 }, a.starMarcks);
+		Assert.Equal((D.Quad, true, "Left"), (a1.pattern.symmetry, a1.pattern.isVertical, string.Join(" ", a1.pattern.possiblePositions)));
+		Assert.Equal(new[] { 60f, 40, 32.5f }, a.starMarcks);
 		Assert.Equal(Level.StarValue.TotalTime, a.starValue);
 		foreach (Round r in a.rounds)
 			Assert.Equal((.25f, 3, Drawing.LaserType.Double, .25f, 3, 4, 6f, true, -5, 5, 4), (r.skulls, r.colors, r.laser, r.laserSpeed, r.bombNum, r.bombZaps, r.bombTime, r.numbers, r.numbersMin, r.numbersMax, r.ejercito));
@@ -106,6 +109,7 @@ public class LevelRulesTests : TestData
 		Assert.Equal("Up 4x3 -1 0.35", Play(0));
 		Assert.Equal("Left 2x6 -1 0.35", Play(1));
 		Assert.Matches("^(Up 6x4|Down 6x4|Left 3x8|Right 3x8) 12 0.35$", Play(8));
+		Assert.Equal(15f, g.currentLevel.rounds[0].GetSurvivalRound2().roundTime); // the other endless builder times its rounds too
 	}
 
 	[Fact]

@@ -48,8 +48,9 @@ public class TextZoneTests : TestData
 		AverageSystem.Initialize();
 		AverageSystem avg = new GameObject("avg").AddComponent<AverageSystem>();
 		avg.curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+		avg.curveSurvival = new AnimationCurve(new Keyframe(0, 0), new Keyframe(.5f, .5f), new Keyframe(1, .8f));
 		Assert.Equal(new[] { 1, .75, .5, 0 }, new[] { 0, 20, 40, 80 }.Select(t => Math.Round(avg.GetPercent(0, t), 3)));
-		Assert.Equal(new[] { 0, .5, 1 }, new[] { 0, 18, 36 }.Select(t => Math.Round(avg.GetPercent(-1, t), 3)));
+		Assert.Equal(new[] { 0, .5, .8 }, new[] { 0, 18, 36 }.Select(t => Math.Round(avg.GetPercent(-1, t), 3)));
 	}
 
 	[Fact]

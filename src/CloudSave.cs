@@ -28,9 +28,7 @@ public static class CloudSave {
 		id = SecPlayerPrefs.SecurePlayerPrefs.GetInt("dbid", -1);
 		password = SecPlayerPrefs.SecurePlayerPrefs.GetString("dbpassword", string.Empty);
 		if(password.Length == 0) {
-			byte[] secret = new byte[16];
-			System.Security.Cryptography.RandomNumberGenerator.Create().GetBytes(secret);
-			password = BitConverter.ToString(secret).Replace("-", string.Empty);
+			password = Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(16));
 			SecPlayerPrefs.SecurePlayerPrefs.SetString("dbpassword", password);
 		}
 	}

@@ -11,7 +11,6 @@ namespace UnityEngine
 	{
 		public WWW(string url) { }
 		public static string EscapeURL(string s) { return s == null ? null : Uri.EscapeDataString(s).Replace("%20", "+"); }
-		public static string UnEscapeURL(string s) { return s == null ? null : Uri.UnescapeDataString(s.Replace('+', ' ')); }
 	}
 
 	public class AndroidJavaObject : IDisposable

@@ -302,8 +302,6 @@ public class CubiInstance : MonoBehaviour
 
 		if (transitionTime >= 0f)
 		{
-			transitionTime = Mathf.Clamp01(transitionTime - Time.deltaTime);
-
 			transform.localPosition = Vector3.Lerp(prevPos, targetPos,1f-transitionTime/transitionMaxTime) - drawingi.offset;
 			transform.localRotation = Quaternion.Lerp(prevRot, targetRot,1f-transitionTime/transitionMaxTime);
 		}
@@ -313,7 +311,7 @@ public class CubiInstance : MonoBehaviour
 			if(Game2.instance.currentRound.gameplay!=Drawing.GamePlay.Ejercito||GetState()!=0)
 			{
 				if(!drawingi.reflex){
-					if(Game2.instance.enterTime <= 0f && prepTime < 0f)
+					if(Game2.instance.enterTime <= 0f && prepTime <= 0f)
 					{
 						DoWave();
 					}

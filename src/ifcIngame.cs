@@ -695,7 +695,7 @@ public class ifcIngame : MonoBehaviour
                     sto2.SetActive(true);
                     if (Game2.instance.roundsDone > 0)
                     {
-                        FullWave(sto1.GetComponent<Image>().color);
+                        FullWave(sto2.GetComponent<Image>().color);
                         MelvovexAudio.WEvent("get_star");
                     }
                 }
@@ -708,7 +708,7 @@ public class ifcIngame : MonoBehaviour
                     sto3.SetActive(true);
                     if (Game2.instance.roundsDone > 0)
                     {
-                        FullWave(sto1.GetComponent<Image>().color);
+                        FullWave(sto3.GetComponent<Image>().color);
                         MelvovexAudio.WEvent("get_star");
                     }
                 }

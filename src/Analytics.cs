@@ -319,7 +319,7 @@ public static class Analytics
         sessionTimeEnd.SetValue(NowSeconds(), false);
     }
 
-    public static void ResturnFromBackground()
+    public static void ReturnFromBackground()
     {
         if (NowSeconds() - sessionTimeEnd.content > 15 * 60)
         {

@@ -309,7 +309,7 @@ public class Interface : MonoBehaviour {
 
 	void OnApplicationPause(bool _pauseStatus){
 		if (!_pauseStatus){
-			Analytics.ResturnFromBackground();
+			Analytics.ReturnFromBackground();
 		}
 	}
 

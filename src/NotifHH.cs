@@ -54,13 +54,13 @@ public static class NotifHH {
 			lastNotifMinutes = SaveCentral.GetPref("lastNotifMinutes") as PrefLong;
 		}
 
-		ChechNotifUsed(1);
-		ChechNotifUsed(3);
-		ChechNotifUsed(notifNum);
+		CheckNotifUsed(1);
+		CheckNotifUsed(3);
+		CheckNotifUsed(notifNum);
 		lastNotifMinutes.SetValue(NowMinutes() - 15, false);
 	}
 
-	private static void ChechNotifUsed(int _days) {
+	private static void CheckNotifUsed(int _days) {
 		long actualDay = NowMinutes() - lastNotifMinutes.content;
 		long value1 = actualDay - _days * 24 * 60;
 		if (value1 >= 0 && value1 <= 24 * 60) {

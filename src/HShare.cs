@@ -42,10 +42,10 @@ public class HShare : MonoBehaviour
 
         gameObject.SetActive(true);
 
-		ShareScreenShotUsingShareSheet2(_text + " | " + ifcOptions.storeWeb);
+		ShareScreenShotUsingShareSheet(_text + " | " + ifcOptions.storeWeb);
     }
 
-    void ShareScreenShotUsingShareSheet2(string _text)
+    void ShareScreenShotUsingShareSheet(string _text)
     {
         ShareSheet _shareSheet = new ShareSheet();
         _shareSheet.Text = _text;

@@ -53,7 +53,7 @@ public static class ServerConfigs {
             defaults.Add(game + "moreWeb", ifcOptions.moreWeb);
             defaults.Add(game + "configMinutes", minutesIntervalOriginal);
 
-            defaults.Add(game + "interstitial", 120f);
+            defaults.Add(game + "interstitial", SymmetriaNS.Publi.interstitialTimeOrig);
 
             // Registers one empty-string default per index 0 to 2, keyed by
             // Localization.FileName(i) followed by "_1".

@@ -14,7 +14,7 @@ namespace SymmetriaNS {
         /// Minimum seconds between interstitials, replaced by the server's 'interstitial' value,
         /// with 120 when that is unset.
         /// </summary>
-        public static float interstitialTime = 2f * 60f;
+        public static float interstitialTime = interstitialTimeOrig;
         public const float interstitialTimeOrig = 2f * 60f;
         
         static float lastInterstitial = 0f;

@@ -11,8 +11,7 @@ public static class Identifier
 			using (AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver"))
 			using (AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure"))
 			{
-				string id = secure.CallStatic<string>("getString", contentResolver, "android_id");
-				return id;
+				return secure.CallStatic<string>("getString", contentResolver, "android_id");
 			}
         }
     }

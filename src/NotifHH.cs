@@ -77,15 +77,13 @@ public static class NotifHH {
 	public static long NowDays() {
 		DateTime dateTime = new System.DateTime(1970, 1, 1, 0, 0, 0, 0);
 		TimeSpan timeSpan = (DateTime.Now.ToUniversalTime() - dateTime);
-		long value = (long)timeSpan.TotalDays;
-		return value;
+		return (long)timeSpan.TotalDays;
 	}
 
 	public static long NowMinutes() {
 		DateTime dateTime = new System.DateTime(1970, 1, 1, 0, 0, 0, 0);
 		TimeSpan timeSpan = (DateTime.Now.ToUniversalTime() - dateTime);
-		long value = (long)timeSpan.TotalMinutes;
-		return value;
+		return (long)timeSpan.TotalMinutes;
 	}
 
 	static PrefLong lastDay;
@@ -101,13 +99,12 @@ public static class NotifHH {
 			lastNotifMinutes = SaveCentral.GetPref("lastNotifMinutes") as PrefLong;
 		}
 		int id = -1;
-		int seconds = Mathf.RoundToInt(_seconds);
-		if (seconds > 0) {
+		if (_seconds > 0) {
 			lastNotifMinutes.SetValue(NowMinutes() - 15, false);
 			Area730.Notifications.NotificationBuilder nb = 
 				new Area730.Notifications.NotificationBuilder(_id, _text1, _text2);
 	        nb.setTicker(_text1)
-	            .setDelay(seconds * 1000)
+	            .setDelay(_seconds * 1000)
 	            .setLargeIcon("main")
 	            .setSmallIcon("small")
 	            .setAutoCancel(true);

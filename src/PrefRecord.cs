@@ -140,7 +140,6 @@ public class PrefRecord : Pref
     public override int Merge(object _value, bool _override = false)
     {
         Dictionary<string, object> dict = (Dictionary<string, object>)_value;
-        int retSave = 0;
         
         int rounds = 0;
         string entry = "rounds";
@@ -215,8 +214,7 @@ public class PrefRecord : Pref
 
         deferred = true;
         Save();
-        retSave = 7;
-        return retSave;
+        return 7;
     }
     public override void Erase()
     {

@@ -32,9 +32,7 @@ public class Record
     {
         get
         {
-            var gl = GetLevel();
-            int value = gl.Stars(time, rounds);
-            return value;
+            return GetLevel().Stars(time, rounds);
         }
     }
 

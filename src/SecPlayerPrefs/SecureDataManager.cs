@@ -39,8 +39,7 @@ public class SecureDataManager<T> where T : new() {
 
             // Malformed or mismatched stored XML makes the XmlSerializer throw, so the constructor
             // fails with it.
-            T output = DeserializeObject(xmlizedString);
-            return output;
+            return DeserializeObject(xmlizedString);
         }
     }
 

@@ -125,7 +125,7 @@ public class PrefRecord : Pref
     {
         if(_games == 1)
             return _new;
-        return ((_games - 1) / (float)_games) * _average + _new / (float)_games;
+        return ((_games - 1) / (float)_games) * _average + _new / _games;
     }
     static float DoAverage(int _games, float _average, int _newGames, float _newAverage)
     {

@@ -61,12 +61,12 @@ public static class NotifHH {
 	}
 
 	private static void CheckNotifUsed(int _days) {
-		long actualDay = NowMinutes() - lastNotifMinutes.content;
-		long value1 = actualDay - _days * 24 * 60;
-		if (value1 >= 0 && value1 <= 24 * 60) {
-			if (value1 <= 15) {
+		long elapsedMinutes = NowMinutes() - lastNotifMinutes.content;
+		long minutesPastDay = elapsedMinutes - _days * 24 * 60;
+		if (minutesPastDay >= 0 && minutesPastDay <= 24 * 60) {
+			if (minutesPastDay <= 15) {
 				Analytics.NotifOpened(_days, "15min");
-			} else if (value1 <= 12 * 60) {
+			} else if (minutesPastDay <= 12 * 60) {
 				Analytics.NotifOpened(_days, "12h");
 			} else {
 				Analytics.NotifOpened(_days, "24h");

@@ -158,7 +158,7 @@ public static class Ranking
         if(!Options.gCenter.content)
             return;
 
-        for (int i = 0; i < 5; i++) 
+        for (int i = 0; i < Zone.maxZones; i++) 
         {
             Social.ReportProgress(achievementIDs[i * 2], Zone.ZoneCompletion(i) * 100f, (bool success)=>{});
             Social.ReportProgress(achievementIDs[i * 2 + 1], Zone.ZoneGoldCompletion(i) * 100f, (bool success)=>{});

@@ -57,7 +57,7 @@ public static class ServerConfigs {
 
             // Registers one empty-string default per index 0 to 2, keyed by
             // Localization.FileName(i) followed by "_1".
-            for (int i = 0; i < 3; i++) {
+            for (int i = 0; i < Localization.langCount; i++) {
                 string loc = Localization.FileName(i);
                 defaults.Add(game + loc + "_" + 1, string.Empty);
             }

@@ -53,11 +53,11 @@ public static class ServerConfigs {
             defaults.Add(game + "moreWeb", ifcOptions.moreWeb);
             defaults.Add(game + "configMinutes", minutesIntervalOriginal);
 
-            defaults.Add(game + "interstitial", 120f);
+            defaults.Add(game + "interstitial", SymmetriaNS.Publi.interstitialTimeOrig);
 
             // Registers one empty-string default per index 0 to 2, keyed by
             // Localization.FileName(i) followed by "_1".
-            for (int i = 0; i < 3; i++) {
+            for (int i = 0; i < Localization.langCount; i++) {
                 string loc = Localization.FileName(i);
                 defaults.Add(game + loc + "_" + 1, string.Empty);
             }

@@ -32,13 +32,13 @@ public class Larry : MonoBehaviour
 	/// </summary>
 	public bool DoRoll(float _min, float _max)
 	{
-		float t = Mathf.Lerp(_min, _max, level / 10.0f);
+		float t = Mathf.Lerp(_min, _max, level / maxLevel);
 		return(Random.value < t);
 	}
 
 	public float LerpLevel(float _min, float _max)
 	{
-		return Mathf.Lerp(_min, _max, level / 10.0f);
+		return Mathf.Lerp(_min, _max, level / maxLevel);
 	}
 
 	void Start()

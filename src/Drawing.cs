@@ -1,4 +1,4 @@
-// The game's own model of one round's board (missing from the first commit), worked out from its callers.
+// The game's model of one round's board.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -186,7 +186,7 @@ public class Game2 : MonoBehaviour {
 		p1_points = 0;
 		p2_points = 0;
 		Level l = new Level(-2, "battle", new Round(Drawing.GamePlay.Multiplayer, 8, 12, 0.25f, new Sym(Sym.Position.Center, Sym.Display.Line, true)));
-		l.standardSequencerRounds = 7;
+		l.standardSequencerRounds = duelRounds;
 		l.multiplayer = true;
 		SetupLevel(l);
 		ifcIngame.instance.StartMultiTutorial(false);

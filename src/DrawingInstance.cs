@@ -270,7 +270,7 @@ public class DrawingInstance : MonoBehaviour
 
         if (Game2.instance.enterTime >= 0)
         {
-            float e = Easing.Bounce.Out(1 - Mathf.Clamp01(Game2.instance.enterTime / 0.65f));
+            float e = Easing.Bounce.Out(1 - Mathf.Clamp01(Game2.instance.enterTime / Game2.maxEnterTime));
             e = Mathf.Pow(e, 0.2f);
             reOffset = Vector3.Lerp(originalReOffset, Vector3.zero, e);
             generalScale = Mathf.Lerp(originalGeneralScale, 1, e);
@@ -285,7 +285,7 @@ public class DrawingInstance : MonoBehaviour
         }
         if (Game2.instance.exitTime >= 0)
         {
-            float e = Mathf.SmoothStep(0f, 1, 1 - Game2.instance.exitTime / 0.65f);
+            float e = Mathf.SmoothStep(0f, 1, 1 - Game2.instance.exitTime / Game2.maxExitTime);
             reOffset = Vector3.Lerp(Vector3.zero, originalReOffset, e);
             generalScale = Mathf.Lerp(1, originalGeneralScale, e);
             if (lines != null)
@@ -293,7 +293,7 @@ public class DrawingInstance : MonoBehaviour
                 for (int x = 0; x < lines.Count; x++)
                 {
                     Color c = lines[x].GetComponent<SpriteRenderer>().color;
-                    c.a = Game2.instance.exitTime / 0.65f;
+                    c.a = Game2.instance.exitTime / Game2.maxExitTime;
                     lines[x].GetComponent<SpriteRenderer>().color = c;
                 }
             }

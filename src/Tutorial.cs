@@ -18,10 +18,10 @@ public class Tutorial : MonoBehaviour {
 
 
     const float maxTime = 3f;
-    float time = 3f;
+    float time = maxTime;
 
     private void OnEnable() {
-        time = 3f;
+        time = maxTime;
     }
 
     public void SetColor(Color _col) {

@@ -259,24 +259,24 @@ public static class ArchlevelLevel
     {
         string[] split;
         split = _lines[_line].Split(separator);
-        // Round entry layout is r|gameplay|rows|columns|illumination percent|display|rotate, and
+        // Round entry layout is r|gameplay|width|height|illumination percent|display|vertical, and
         // all seven fields must be present because each is indexed directly. For example
-        // r|0|5|7|40|1|1 gives gameplay 0, 5 rows, 7 columns, illumination 0.40, display 1 and
-        // rotation on.
+        // r|0|5|7|40|1|1 gives gameplay 0, width 5, height 7, illumination 0.40, display 1 and
+        // vertical on.
         Drawing.GamePlay gameplay = GetGameplay(split[1]);
         
-        int rows = GetNum(split[2], 6);
-        int columns = GetNum(split[3], 8);
+        int width = GetNum(split[2], 6);
+        int height = GetNum(split[3], 8);
         
         float illum = GetIllum(split[4], 0.4f);
         Sym.Display display = GetDisplay(split[5]);
 
-        bool rotate = GetBool(split[6], false);
+        bool vertical = GetBool(split[6], false);
         
         // The boards entry right after the round lists one position per field.
         Sym.Position[] boards = GetBoards( _lines[_line + 1] );
 
-        var r = new Round(gameplay, rows, columns, illum, new Sym(boards, display, rotate));
+        var r = new Round(gameplay, width, height, illum, new Sym(boards, display, vertical));
         return r;
     }
     

@@ -397,12 +397,12 @@ public static class ArchlevelLevel
     static int ProcessSurvival(int _line, string[] _lines, Level _level)
     {
         string[] split = _lines[_line].Split(separator);
-        // Field order is density, limit, then an integer length, with defaults 10, 5 and 20.
-        float density = GetFloat( split[1], 10 );
-        float limit = GetFloat( split[2], 5 );
-        int length = GetNum( split[3], 20);
+        // Field order is start time, end time, then an integer round count; defaults 10, 5 and 20.
+        float startTime = GetFloat( split[1], 10 );
+        float endTime = GetFloat( split[2], 5 );
+        int rounds = GetNum( split[3], 20);
         
-        _level.SetSurvival(density, limit, length);
+        _level.SetSurvival(startTime, endTime, rounds);
         return 1;
     }
     static int ProcessDensityLevels(int _line, string[] _lines, Level _level)

@@ -426,12 +426,12 @@ public static class ArchlevelLevel
     static int ProcessBombs( int _line, string[] _lines, Level _level )
     {
         string[] split = _lines[_line].Split(separator);
-        // Fields are count, max and extra time, defaulting to 2, 2 and 5.
+        // Fields are count, zaps and time, defaulting to 2, 2 and 5.
         int count = GetNum( split[1], 2 );
-        int max = GetNum( split[2], 2 );
-        float extra_time_a = GetFloat( split[3], 5 );
+        int zaps = GetNum( split[2], 2 );
+        float time = GetFloat( split[3], 5 );
         
-        _level.SetBombs(count, max, extra_time_a);
+        _level.SetBombs(count, zaps, time);
         
         return 1;
     }

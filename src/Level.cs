@@ -317,10 +317,10 @@ public class Level {
 		}
 	}
 
-	public void SetLasers(Drawing.LaserType _lasers, float _num) {
+	public void SetLasers(Drawing.LaserType _lasers, float _speed) {
 		for (int rr = 0; rr < rounds.Count; rr++ ) {
 			rounds[rr].laser = _lasers;
-			rounds[rr].laserSpeed = _num;
+			rounds[rr].laserSpeed = _speed;
 		}
 	}
 

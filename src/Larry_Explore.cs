@@ -50,10 +50,10 @@ public class Larry_Explore : LarryState
 			_chunks.RemoveAt(rand);
 		}
 
-		Cubi _list = Larry.instance.identify.chunks[_chunk].members[ Random.Range(0, Larry.instance.identify.chunks[_chunk].members.Count )];
+		Cubi _member = Larry.instance.identify.chunks[_chunk].members[ Random.Range(0, Larry.instance.identify.chunks[_chunk].members.Count )];
 
-		Larry.instance.curX = _list.x;
-		Larry.instance.curY = _list.y;
+		Larry.instance.curX = _member.x;
+		Larry.instance.curY = _member.y;
 
 		// The delay shrinks from 1.5 s at level 0 to 0.1 s at level 10; at level 5 it is 0.8 s.
 		timeNext = Larry.instance.LerpLevel(1.5f, 0.1f);

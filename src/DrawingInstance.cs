@@ -547,7 +547,7 @@ public class DrawingInstance : MonoBehaviour
             if (mine.board == position.position)
             {
                 mines.Add(mine);
-                mine.instance = (GameObject)Instantiate(this.mine);
+                mine.instance = Instantiate(this.mine);
                 mine.instance.transform.SetParent(this.holder);
                 mine.instance.transform.localPosition = GetPosition(mine.x, mine.y).pos - offset;
                 mine.instance.transform.localScale = Vector3.one * GetPropSize();
@@ -563,7 +563,7 @@ public class DrawingInstance : MonoBehaviour
             lastBombTime = new List<float>();
         }
         BombInstance bInstance = new BombInstance();
-        bInstance.instance = (GameObject)Instantiate(bomb);
+        bInstance.instance = Instantiate(bomb);
         bInstance.x = _host.original.x;
         bInstance.y = _host.original.y;
         bInstance.host = _host;
@@ -682,24 +682,24 @@ public class DrawingInstance : MonoBehaviour
         GameObject line;
         if (position.symmetry == Sym.Display.Quad)
         {
-            line = (GameObject)Instantiate(this.line, GetPlayfield().center, Quaternion.identity);
+            line = Instantiate(this.line, GetPlayfield().center, Quaternion.identity);
             line.transform.localScale = new Vector3(lWidth, GetPlayfield().height, 1);
             lines.Add(line);
-            line = (GameObject)Instantiate(this.line, GetPlayfield().center, Quaternion.identity);
+            line = Instantiate(this.line, GetPlayfield().center, Quaternion.identity);
             line.transform.localScale = new Vector3(GetPlayfield().width, lWidth, 1f);
             lines.Add(line);
         }
         if (position.symmetry == Sym.Display.Brick && position.vertical)
         {
-            line = (GameObject)Instantiate(this.line, GetPlayfield().center, Quaternion.identity);
+            line = Instantiate(this.line, GetPlayfield().center, Quaternion.identity);
             line.transform.localScale = new Vector3(lWidth, GetPlayfield().height, 1);
             lines.Add(line);
             Vector3 pos = new Vector3(GetPlayfield().center.x, GetPlayfield().center.y + (GetPlayfield().height / 6f), 0);
-            line = (GameObject)Instantiate(this.line, pos, Quaternion.identity);
+            line = Instantiate(this.line, pos, Quaternion.identity);
             line.transform.localScale = new Vector3(GetPlayfield().width, lWidth, 1f);
             lines.Add(line);
             pos = new Vector3(GetPlayfield().center.x, GetPlayfield().center.y - (GetPlayfield().height / 6f), 0);
-            line = (GameObject)Instantiate(this.line, pos, Quaternion.identity);
+            line = Instantiate(this.line, pos, Quaternion.identity);
             line.transform.localScale = new Vector3(GetPlayfield().width, lWidth, 1f);
             lines.Add(line);
         }
@@ -712,21 +712,21 @@ public class DrawingInstance : MonoBehaviour
                 height += 1;
             }
             Vector3 pos = new Vector3(playField.center.x + width / 6f, playField.center.y, 0);
-            line = (GameObject)Instantiate(this.line, pos, Quaternion.identity);
+            line = Instantiate(this.line, pos, Quaternion.identity);
             line.transform.localScale = new Vector3(lWidth, height, 1);
             lines.Add(line);
             pos = new Vector3(playField.center.x - width / 6f, playField.center.y, 0);
-            line = (GameObject)Instantiate(this.line, pos, Quaternion.identity);
+            line = Instantiate(this.line, pos, Quaternion.identity);
             line.transform.localScale = new Vector3(lWidth, height, 1);
             lines.Add(line);
 
             pos = new Vector3(playField.center.x, playField.center.y + (height / 6), 0);
-            line = (GameObject)Instantiate(this.line, pos, Quaternion.identity);
+            line = Instantiate(this.line, pos, Quaternion.identity);
             line.transform.localScale = new Vector3(width, lWidth, 1f);
             lines.Add(line);
 
             pos = new Vector3(playField.center.x, playField.center.y - (height / 6), 0);
-            line = (GameObject)Instantiate(this.line, pos, Quaternion.identity);
+            line = Instantiate(this.line, pos, Quaternion.identity);
             line.transform.localScale = new Vector3(width, lWidth, 1f);
 
 
@@ -752,24 +752,24 @@ public class DrawingInstance : MonoBehaviour
         float offset = 0.1f;
 
         pos = new Vector3(holder.position.x + width / 2f + offset, holder.position.y, 0);
-        line = (GameObject)Instantiate(this.line, pos, Quaternion.identity);
+        line = Instantiate(this.line, pos, Quaternion.identity);
         line.transform.localScale = new Vector3(lWidth, height + offset * 2, 1);
         line.transform.SetParent(this.holder, true);
         recover.Add(line);
         pos = new Vector3(holder.position.x - width / 2f - offset, holder.position.y, 0);
-        line = (GameObject)Instantiate(this.line, pos, Quaternion.identity);
+        line = Instantiate(this.line, pos, Quaternion.identity);
         line.transform.localScale = new Vector3(lWidth, height + offset * 2, 1);
         line.transform.SetParent(this.holder, true);
         recover.Add(line);
 
         pos = new Vector3(holder.position.x, holder.position.y + height / 2f + offset, 0);
-        line = (GameObject)Instantiate(this.line, pos, Quaternion.identity);
+        line = Instantiate(this.line, pos, Quaternion.identity);
         line.transform.localScale = new Vector3(width + offset * 2, lWidth, 1f);
         line.transform.SetParent(this.holder, true);
         recover.Add(line);
 
         pos = new Vector3(holder.position.x, holder.position.y - height / 2f - offset, 0);
-        line = (GameObject)Instantiate(this.line, pos, Quaternion.identity);
+        line = Instantiate(this.line, pos, Quaternion.identity);
         line.transform.localScale = new Vector3(width + offset * 2, lWidth, 1f);
         line.transform.SetParent(this.holder, true);
         recover.Add(line);
@@ -783,7 +783,7 @@ public class DrawingInstance : MonoBehaviour
         {
             pos = new Vector3(holder.position.x, holder.position.y + height / 2f + offset, 0);
         }
-        line = (GameObject)Instantiate(this.line, pos, Quaternion.identity);
+        line = Instantiate(this.line, pos, Quaternion.identity);
         line.transform.localScale = new Vector3(width + offset * 2, lWidth, 1f);
         line.transform.rotation = Quaternion.Euler(0, 0, position.position == Sym.Position.Up ? 180 : 0);
         line.transform.SetParent(this.holder, true);

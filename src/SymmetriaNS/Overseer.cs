@@ -44,7 +44,7 @@ namespace SymmetriaNS {
                 }
             }
             if (ret == null) {
-                GameObject cubiObj = Instantiate(instance.cubiPrefab) as GameObject;
+                GameObject cubiObj = Instantiate(instance.cubiPrefab);
                 ret = cubiObj.GetComponent<CubiInstance>();
                 ret.active = true;
                 instance.cubis.Add(ret);

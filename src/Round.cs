@@ -46,14 +46,14 @@ public class Round {
 
 	public int width {
 		get {
-			return (int)tWidth / pattern.sizeH;
+			return tWidth / pattern.sizeH;
 		}
 		private set {}
 	}
 
 	public int height {
 		get {
-			return (int)tHeight / pattern.sizeV;
+			return tHeight / pattern.sizeV;
 		}
 		private set {}
 	}

@@ -50,7 +50,7 @@ public class Zone
 
     public static float ZoneCompletion(int _zone)
     {
-        float _completion = Mathf.Clamp01((1f + (float)Profile.currentProfile.level.content - (float)ZoneIndex(_zone)) / (float)ZoneCount(_zone));
+        float _completion = Mathf.Clamp01((1f + Profile.currentProfile.level.content - ZoneIndex(_zone)) / ZoneCount(_zone));
         return _completion;
     }
 

@@ -185,16 +185,16 @@ public class HideDrawing : MonoBehaviour
     private Vector2 WorldToNormalize(Vector3 _origin)
     {
         Vector3 zero = transform.position - new Vector3(width * transform.localScale.x, height * transform.localScale.y, 0) * 0.5f / (maskScale * pixelsToUnits);
-        float x = (_origin.x - zero.x) / (((float)width / (maskScale * pixelsToUnits)) * transform.localScale.x);
-        float y = (_origin.y - zero.y) / (((float)height / (maskScale * pixelsToUnits)) * transform.localScale.y);
+        float x = (_origin.x - zero.x) / ((width / (maskScale * pixelsToUnits)) * transform.localScale.x);
+        float y = (_origin.y - zero.y) / ((height / (maskScale * pixelsToUnits)) * transform.localScale.y);
         return new Vector2(x, y);
     }
 
     private iVector2 NormalizeToTexture(Vector2 _origin)
     {
         iVector2 v;
-        int x = Mathf.FloorToInt((float)width * _origin.x);
-        int y = Mathf.FloorToInt((float)height * _origin.y);
+        int x = Mathf.FloorToInt(width * _origin.x);
+        int y = Mathf.FloorToInt(height * _origin.y);
         v.x = x; v.y = y;
         return v;
     }

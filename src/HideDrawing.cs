@@ -158,7 +158,6 @@ public class HideDrawing : MonoBehaviour
         Debug.DrawLine(new Vector3(drawingRect.xMax, drawingRect.yMin, 0), new Vector3(drawingRect.xMax, drawingRect.yMax, 0), Color.cyan, 1f);
         transform.position = drawingRect.center;
         float x = drawingRect.width / (rend.sprite.texture.width / pixelsToUnits);
-        float y = drawingRect.height / (rend.sprite.texture.height / pixelsToUnits);
         transform.localScale = Vector3.one * (x + 0.1f);
     }
 
@@ -246,7 +245,6 @@ public class HideDrawing : MonoBehaviour
         {
             if (Game2.instance.inGame)
             {
-                bool oldTouch = onDrag;
                 onDrag = false;
                 CheckPosition();
             }

@@ -64,8 +64,6 @@ public class Larry_Solve : LarryState
 			}
 		}
 
-		float _d = Vector3.Distance(_iItt.transform.position, _iFin.transform.position);
-
 		if(_cGoal.rstate != _cItt.rstate)
 		{
 			_iFin.MDown();

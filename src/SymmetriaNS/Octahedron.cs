@@ -292,7 +292,6 @@ namespace SymmetriaNS {
                     if (task.IsFaulted) {
                         SetProcessing(false, false);
                     } else if (task.IsCompleted) {
-                        DataSnapshot snap = task.Result;
                         if (task.Result.Value != null) {
                             id.SetValue((string)task.Result.Value);
                             gc_id.SetValue(Ranking.id);

@@ -59,14 +59,10 @@ namespace SymmetriaNS {
                 Vector3 newPos = ci.transform.position;
                 Vector3 oldPos = Game2.instance.reflex_quad[i2].instances[x2 * Game2.instance.reflex_quad[i2].original.height + y2].transform.position;
 
-                Vector3 interPos = oldPos;
-                interPos = oldPos;
-
-
                 // This is 0 when patataTransition equals its max and 1 when it reaches 0; for
                 // example, 0.25 of 1 gives 0.75 of the way to the new cell.
                 float transition = 1f - Game2.instance.currentDrawing.patataTransition / Game2.instance.currentDrawing.patataTransitionMax;
-                transform.position = Vector3.Lerp(interPos, newPos, transition);
+                transform.position = Vector3.Lerp(oldPos, newPos, transition);
 
                 // The scale grows from 1 at full bomb time to 2 at none; for example, 3 s left of
                 // 12 gives 1.75.

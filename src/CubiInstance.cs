@@ -173,13 +173,13 @@ public class CubiInstance : MonoBehaviour
 
 		if(isReflexMultiplayer)
 		{
-			Material _normalShader = drawingi.reflex && Game2.instance.currentLevel.multiplayer ? Overseer.instance.battleShader : Overseer.instance.normalShader;
+			Material _shader = drawingi.reflex && Game2.instance.currentLevel.multiplayer ? Overseer.instance.battleShader : Overseer.instance.normalShader;
 
-			if(ownObj.material!=_normalShader)
+			if(ownObj.material!=_shader)
 			{
-				ownObj.material = _normalShader;
-				voidObj.material = _normalShader;
-				fullObj.material = _normalShader;
+				ownObj.material = _shader;
+				voidObj.material = _shader;
+				fullObj.material = _shader;
 			}
 
 			bool isError = GetState()!=original.rstate;

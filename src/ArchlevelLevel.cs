@@ -259,24 +259,24 @@ public static class ArchlevelLevel
     {
         string[] split;
         split = _lines[_line].Split(separator);
-        // Round entry layout is r|gameplay|rows|columns|illumination percent|display|rotate, and
+        // Round entry layout is r|gameplay|width|height|illumination percent|display|vertical, and
         // all seven fields must be present because each is indexed directly. For example
-        // r|0|5|7|40|1|1 gives gameplay 0, 5 rows, 7 columns, illumination 0.40, display 1 and
-        // rotation on.
+        // r|0|5|7|40|1|1 gives gameplay 0, width 5, height 7, illumination 0.40, display 1 and
+        // vertical on.
         Drawing.GamePlay gameplay = GetGameplay(split[1]);
         
-        int rows = GetNum(split[2], 6);
-        int columns = GetNum(split[3], 8);
+        int width = GetNum(split[2], 6);
+        int height = GetNum(split[3], 8);
         
         float illum = GetIllum(split[4], 0.4f);
         Sym.Display display = GetDisplay(split[5]);
 
-        bool rotate = GetBool(split[6], false);
+        bool vertical = GetBool(split[6], false);
         
         // The boards entry right after the round lists one position per field.
         Sym.Position[] boards = GetBoards( _lines[_line + 1] );
 
-        var r = new Round(gameplay, rows, columns, illum, new Sym(boards, display, rotate));
+        var r = new Round(gameplay, width, height, illum, new Sym(boards, display, vertical));
         return r;
     }
     
@@ -397,12 +397,12 @@ public static class ArchlevelLevel
     static int ProcessSurvival(int _line, string[] _lines, Level _level)
     {
         string[] split = _lines[_line].Split(separator);
-        // Field order is density, limit, then an integer length, with defaults 10, 5 and 20.
-        float density = GetFloat( split[1], 10 );
-        float limit = GetFloat( split[2], 5 );
-        int length = GetNum( split[3], 20);
+        // Field order is start time, end time, then an integer round count; defaults 10, 5 and 20.
+        float startTime = GetFloat( split[1], 10 );
+        float endTime = GetFloat( split[2], 5 );
+        int rounds = GetNum( split[3], 20);
         
-        _level.SetSurvival(density, limit, length);
+        _level.SetSurvival(startTime, endTime, rounds);
         return 1;
     }
     static int ProcessDensityLevels(int _line, string[] _lines, Level _level)
@@ -426,12 +426,12 @@ public static class ArchlevelLevel
     static int ProcessBombs( int _line, string[] _lines, Level _level )
     {
         string[] split = _lines[_line].Split(separator);
-        // Fields are count, max and extra time, defaulting to 2, 2 and 5.
+        // Fields are count, zaps and time, defaulting to 2, 2 and 5.
         int count = GetNum( split[1], 2 );
-        int max = GetNum( split[2], 2 );
-        float extra_time_a = GetFloat( split[3], 5 );
+        int zaps = GetNum( split[2], 2 );
+        float time = GetFloat( split[3], 5 );
         
-        _level.SetBombs(count, max, extra_time_a);
+        _level.SetBombs(count, zaps, time);
         
         return 1;
     }

@@ -158,7 +158,6 @@ public class HideDrawing : MonoBehaviour
         Debug.DrawLine(new Vector3(drawingRect.xMax, drawingRect.yMin, 0), new Vector3(drawingRect.xMax, drawingRect.yMax, 0), Color.cyan, 1f);
         transform.position = drawingRect.center;
         float x = drawingRect.width / (rend.sprite.texture.width / pixelsToUnits);
-        float y = drawingRect.height / (rend.sprite.texture.height / pixelsToUnits);
         transform.localScale = Vector3.one * (x + 0.1f);
     }
 
@@ -185,16 +184,16 @@ public class HideDrawing : MonoBehaviour
     private Vector2 WorldToNormalize(Vector3 _origin)
     {
         Vector3 zero = transform.position - new Vector3(width * transform.localScale.x, height * transform.localScale.y, 0) * 0.5f / (maskScale * pixelsToUnits);
-        float x = (_origin.x - zero.x) / (((float)width / (maskScale * pixelsToUnits)) * transform.localScale.x);
-        float y = (_origin.y - zero.y) / (((float)height / (maskScale * pixelsToUnits)) * transform.localScale.y);
+        float x = (_origin.x - zero.x) / ((width / (maskScale * pixelsToUnits)) * transform.localScale.x);
+        float y = (_origin.y - zero.y) / ((height / (maskScale * pixelsToUnits)) * transform.localScale.y);
         return new Vector2(x, y);
     }
 
     private iVector2 NormalizeToTexture(Vector2 _origin)
     {
         iVector2 v;
-        int x = Mathf.FloorToInt((float)width * _origin.x);
-        int y = Mathf.FloorToInt((float)height * _origin.y);
+        int x = Mathf.FloorToInt(width * _origin.x);
+        int y = Mathf.FloorToInt(height * _origin.y);
         v.x = x; v.y = y;
         return v;
     }
@@ -246,7 +245,6 @@ public class HideDrawing : MonoBehaviour
         {
             if (Game2.instance.inGame)
             {
-                bool oldTouch = onDrag;
                 onDrag = false;
                 CheckPosition();
             }

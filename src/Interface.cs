@@ -67,8 +67,7 @@ public class Interface : MonoBehaviour {
 	public int currentZone{
 		get{return m_currentZone;}
 		set{
-			int zs = 5;
-			int zix = Mathf.Clamp(value,0,zs-1);
+			int zix = Mathf.Clamp(value,0,Zone.maxZones-1);
 			prePremiumLabelPos = premiumLabel.position.y;
 			prePremiumLabelNovaPos = premiumLabelNova.position.y;
 			currentPremiumLabel = !Zone.ZoneUnlocked(zix) && !Purchases.premium.content;
@@ -300,7 +299,7 @@ public class Interface : MonoBehaviour {
 	}
 
 	public void CheckConst(int _level){
-		for (int i=0;i<5;i++){
+		for (int i=0;i<Zone.maxZones;i++){
 			if (_level == Zone.ZoneIndex(i)+Zone.ZoneCount(i)-1){
 				progressAnim = 3.5f;
 			}
@@ -388,7 +387,7 @@ public class Interface : MonoBehaviour {
 		MelvovexAudio.sfxVolume = Mathf.Clamp(MelvovexAudio.sfxVolume+(Options.sound.content && !Publi.onVideo?1f:-1f)*Time.deltaTime,float.Epsilon,1f);
 
 		if (IfcZone.zoneInstances!=null){
-			for (int i=0;i<5;i++){
+			for (int i=0;i<Zone.maxZones;i++){
 				if (IfcZone.zoneInstances[i]!=null){
 					bool isInCam = false;
 					var zp = IfcZone.zoneInstances[i].transform;

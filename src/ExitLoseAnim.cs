@@ -71,7 +71,7 @@ public static class ExitLoseAnim {
 
 		switch(step) {
 		case 0:
-			DrawingInstance.shakeOffset = Random.insideUnitCircle * 0.4f * (1-_time);
+			DrawingInstance.shakeOffset = Random.insideUnitCircle * maxMove * (1-_time);
 			break;
 		case 1:
 			ease = Easing.Elastic4.Out(_time);
@@ -111,7 +111,7 @@ public static class ExitLoseAnim {
 				Game2.instance.currentDrawing.revealed = Game2.instance.currentDrawing.width * Game2.instance.currentDrawing.height;
 				break;
 			case 5:
-				Game2.instance.exitTime = 0.65f;
+				Game2.instance.exitTime = Game2.maxExitTime;
 				break;
 			case 6:
 				Interface.instance.UberVeilFade();

@@ -129,7 +129,7 @@ public static class ExitWinAnim {
 				Game2.instance.currentDrawing.revealed = Game2.instance.currentDrawing.width * Game2.instance.currentDrawing.height;
 				break;
 			case 4:
-				Game2.instance.exitTime = 0.65f;
+				Game2.instance.exitTime = Game2.maxExitTime;
 				break;
 			case 5:
 				Interface.instance.UberVeilFade();

@@ -519,7 +519,7 @@ public class ifcIngame : MonoBehaviour
             {
                 zoneMultiplayer.localScale = Vector3.one * Game2.instance.reflex_quad[0].GetPropSize();
 
-                string t2 = Localization.GetText(5, false) + " " + Game2.instance.roundsDone + "/" + 7;
+                string t2 = Localization.GetText(5, false) + " " + Game2.instance.roundsDone + "/" + Game2.duelRounds;
                 if (p1.text != t2)
                     p1.text = t2;
 

@@ -59,7 +59,7 @@ public class ifcLevel : MonoBehaviour
     }
     public void Refresh(bool _unlocked, bool _active = false, bool _glow = false)
     {
-        if (level >= 76)
+        if (level >= Zone.maxLe)
         {
             _unlocked = false;
             _active = false;

@@ -103,7 +103,7 @@ public class MelvovexAudio : MonoBehaviour {
 
 		for (int i=0; i<_data.sounds.Count; i++)
 		{
-			if (_data.sounds[i].version != 1)
+			if (_data.sounds[i].version != MelvovexAudioData.version)
 				_data.sounds[i].CheckVersion();
 
 			bool found = false;
@@ -179,7 +179,7 @@ public class MelvovexAudio : MonoBehaviour {
 			Unregister();
 			for (int i=instances.Count-1; i>=0; i--)
 			{
-				instances[i].Cancel("none");
+				instances[i].Cancel(MelvovexAudioData.noneTrigger);
 			}
 		}
 

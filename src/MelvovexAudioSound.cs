@@ -200,7 +200,7 @@ public class MelvovexAudioSound
 				triggerCancels.Add(new MelvovexAudioSoundTrigger() {trigger = triggerCancel, fade = fadeout, fadeTime = 1});
 			}
 
-			version = 1;
+			version = MelvovexAudioData.version;
 		}
 	}
 }

@@ -29,16 +29,16 @@ public class FXQuakeWave : MonoBehaviour {
         if(lines == null)
         {
             lines = new GameObject [4];
-            lines[0] =  (GameObject) GameObject.Instantiate (line, Vector3.zero, Quaternion.identity);
+            lines[0] =  GameObject.Instantiate (line, Vector3.zero, Quaternion.identity);
             lines[0].transform.SetParent(transform);
 
-            lines[1] =  (GameObject) GameObject.Instantiate (line, Vector3.zero, Quaternion.identity);
+            lines[1] =  GameObject.Instantiate (line, Vector3.zero, Quaternion.identity);
             lines[1].transform.SetParent(transform);
 
-            lines[2] =  (GameObject) GameObject.Instantiate (line, Vector3.zero, Quaternion.identity);
+            lines[2] =  GameObject.Instantiate (line, Vector3.zero, Quaternion.identity);
             lines[2].transform.SetParent(transform);
 
-            lines[3] =  (GameObject) GameObject.Instantiate (line, Vector3.zero, Quaternion.identity);
+            lines[3] =  GameObject.Instantiate (line, Vector3.zero, Quaternion.identity);
             lines[3].transform.SetParent(transform);
         }
         Rect playfield = DrawingInstance.GetPlayfield ();

@@ -25,25 +25,25 @@ public class fxFullWave : MonoBehaviour {
 		float width = (Game2.instance.currentRound.tWidth * Game2.instance.model_quad.GetPropSize());
 		float height = (Game2.instance.currentRound.tHeight * Game2.instance.model_quad.GetPropSize());
 		Vector3 pos = new Vector3(playfield.center.x + width /2f  ,playfield.center.y  , 0);
-		lines[0] = (GameObject) GameObject.Instantiate (line, pos, Quaternion.identity);
+		lines[0] = GameObject.Instantiate (line, pos, Quaternion.identity);
 		lines[0].GetComponent<SpriteRenderer>().color = color;
 		lines[0].transform.localScale = new Vector3 (wwidth, height - wwidth, 0);
 		lines[0].transform.SetParent(this.transform);	
 		
 		pos = new Vector3(playfield.center.x - width /2f  ,playfield.center.y  , 0);
-		lines[1] = (GameObject) GameObject.Instantiate (line, pos, Quaternion.identity);
+		lines[1] = GameObject.Instantiate (line, pos, Quaternion.identity);
 		lines[1].GetComponent<SpriteRenderer>().color = color;
 		lines[1].transform.localScale = new Vector3 (wwidth, height - wwidth, 0);
 		lines[1].transform.SetParent(this.transform);	
 
 		pos = new Vector3(playfield.center.x, height / 2f + playfield.center.y , 0);
-		lines[2] = (GameObject) GameObject.Instantiate (line, pos, Quaternion.identity);
+		lines[2] = GameObject.Instantiate (line, pos, Quaternion.identity);
 		lines[2].GetComponent<SpriteRenderer>().color = color;
 		lines[2].transform.localScale = new Vector3 (width + wwidth, wwidth, 0);
 		lines[2].transform.SetParent(this.transform);	
 
 		pos = new Vector3(playfield.center.x, -1 * height / 2f + playfield.center.y , 0);
-		lines[3] = (GameObject) GameObject.Instantiate (line, pos, Quaternion.identity);
+		lines[3] = GameObject.Instantiate (line, pos, Quaternion.identity);
 		lines[3].GetComponent<SpriteRenderer>().color = color;
 		lines[3].transform.localScale = new Vector3 (width + wwidth, wwidth, 0);
 		lines[3].transform.SetParent(this.transform);	

@@ -119,7 +119,7 @@ public class ifcIngame : MonoBehaviour
 
     public void FullWave(Color _color, float _delay = 0, float _maxTime = 1)
     {
-        GameObject g = (GameObject)Instantiate(fxFullWave);
+        GameObject g = Instantiate(fxFullWave);
         g.GetComponent<fxFullWave>().Setup(_color, _delay, _maxTime);
     }
 

@@ -115,7 +115,7 @@ public static class Localization {
 		string outputString = string.Empty;
 		float size = _size;
 		if (_special) {
-			size = _size * ((float)Screen.height / 747.0f);
+			size = _size * (Screen.height / 747.0f);
 		}
 		string addSize = "<size=" + Mathf.RoundToInt(size) + ">";
 		for (int cc = 0; cc < baseString.Length; cc++) {

@@ -70,11 +70,10 @@ public static class Localization {
 	private static void Filter() {
 		indexes = new Dictionary<string, int>();
 		for (int tt = 0; tt < texts.Length; tt++) {
-			int local_tt = tt;
-			string local_text = texts[tt];
-			texts[local_tt] = local_text.Replace("\\n", "\n");
-			if (local_text.StartsWith("##")) {
-				indexes.Add(texts[local_tt].Substring(3).TrimEnd(), local_tt + 2);				
+			string text = texts[tt];
+			texts[tt] = text.Replace("\\n", "\n");
+			if (text.StartsWith("##")) {
+				indexes.Add(texts[tt].Substring(3).TrimEnd(), tt + 2);				
 			}
 		}
 	}

@@ -46,8 +46,8 @@ public static class Localization {
 		string filename = FileName(langPref.content);
 		string language = ServerConfigs.GetString(filename + "_" + Localization.backend_version, string.Empty);
 		if (string.IsNullOrEmpty(language)) {
-			TextAsset language2 = Resources.Load(filename) as TextAsset;
-			language = language2.text;
+			TextAsset asset = Resources.Load(filename) as TextAsset;
+			language = asset.text;
 		}
 		if (language != current) {
 			current = language;

@@ -196,9 +196,9 @@ public class Interface : MonoBehaviour {
 			Game2.instance.Pause();
 			popupPreLevel2.Show();
 		} else if (Game2.instance.currentLevel.index==0){ //si es el tutorial...
-			Record riri = Profile.currentProfile.records[Game2.instance.currentLevel.index];
-			riri.tries++;
-			Analytics.StartGame(riri);
+			Record record = Profile.currentProfile.records[Game2.instance.currentLevel.index];
+			record.tries++;
+			Analytics.StartGame(record);
 		}
 		return isok;
 	}

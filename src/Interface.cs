@@ -212,10 +212,10 @@ public class Interface : MonoBehaviour {
 	public bool onSwip{
 		get{
 			bool rotSwip = (rotTime/maxRotTime)>0.9f;
-			bool wtf = progressAnim>0;
+			bool progressSwip = progressAnim>0;
 			float gzs = gozonesTime/gozonesMaxTime;
 			bool gozonesSwip = (gzs<0.95f && gzs>0.05f);
-			return rotSwip || gozonesSwip || wtf;
+			return rotSwip || gozonesSwip || progressSwip;
 		}
 	}
 

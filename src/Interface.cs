@@ -410,8 +410,8 @@ public class Interface : MonoBehaviour {
 
 		if (rotTime>0f && !onDrag){
 			rotTime = Mathf.Clamp(rotTime-Time.deltaTime,0f,float.MaxValue);
-			float zonesT = Easing.Elastic2.Out((1f-(rotTime/maxRotTime)));
-			float p = ((1f-zonesT))*originalRot+(zonesT)*targetRot;
+			float ease = Easing.Elastic2.Out((1f-(rotTime/maxRotTime)));
+			float p = ((1f-ease))*originalRot+(ease)*targetRot;
 			zonesXpos = p;
 			
 		} else if (rotTime<=0f && !onDrag){

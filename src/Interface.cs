@@ -411,8 +411,7 @@ public class Interface : MonoBehaviour {
 		if (rotTime>0f && !onDrag){
 			rotTime = Mathf.Clamp(rotTime-Time.deltaTime,0f,float.MaxValue);
 			float ease = Easing.Elastic2.Out((1f-(rotTime/maxRotTime)));
-			float p = ((1f-ease))*originalRot+(ease)*targetRot;
-			zonesXpos = p;
+			zonesXpos = ((1f-ease))*originalRot+(ease)*targetRot;
 			
 		} else if (rotTime<=0f && !onDrag){
 			originalRot = targetRot = zonesXpos = m_currentZone*zdist;

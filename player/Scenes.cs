@@ -306,7 +306,7 @@ public static class Scenes
 	static void Popups(Interface itf, Transform ui)
 	{
 		Func<string, Transform, RectTransform[]> banners = (n, p) => new[] { R(n + "0", p, 1080), R(n + "1", p, 1080) };
-		var pre = itf.popupPreLevel2 = C<PopupPreLevel>("preLevel", ui, false);
+		var pre = itf.popupPreLevel = C<PopupPreLevel>("preLevel", ui, false);
 		var t = pre.transform;
 		pre.title = Tx("title", t);
 		pre.banners = banners("banner", t);

@@ -33,7 +33,7 @@ public class Interface : MonoBehaviour {
 	public ifcMainMenu main_menu;
 	public ifcSurvival1 survival1;
 	public ifcOptions options;
-	public PopupPreLevel popupPreLevel2;
+	public PopupPreLevel popupPreLevel;
 	public PopupPremReward popupPremReward;
 	public PopupResult popupResult;
 	public PopupBattleResult popupBattleResult;
@@ -194,7 +194,7 @@ public class Interface : MonoBehaviour {
 		 if (Game2.instance.currentLevel.index>=1){
 			isok = true;
 			Game2.instance.Pause();
-			popupPreLevel2.Show();
+			popupPreLevel.Show();
 		} else if (Game2.instance.currentLevel.index==0){ //si es el tutorial...
 			Record record = Profile.currentProfile.records[Game2.instance.currentLevel.index];
 			record.tries++;
@@ -316,8 +316,8 @@ public class Interface : MonoBehaviour {
 	void Update () {
 		if (Input.GetKeyDown(KeyCode.Escape)){
 			if (Game2.instance.inGame){
-				if (popupPreLevel2.isActiveAndEnabled){
-					popupPreLevel2.Back();
+				if (popupPreLevel.isActiveAndEnabled){
+					popupPreLevel.Back();
 				} else if (Game2.instance.pause){
 					ifcIngame.instance.UnPause();
 				} else if (Game2.instance.currentLevel.rounds[0].gameplay==Drawing.GamePlay.Multiplayer || Game2.instance.currentLevel.rounds[0].gameplay==Drawing.GamePlay.MultiplayerTuto){

@@ -199,7 +199,7 @@ public class ifcIngame : MonoBehaviour
         if (pauseButton.activeSelf != buttonPause)
             pauseButton.SetActive(buttonPause);
 
-        bool buttonunPause = !Interface.instance.popupPreLevel2.isActiveAndEnabled &&
+        bool buttonunPause = !Interface.instance.popupPreLevel.isActiveAndEnabled &&
                              !Interface.instance.popupPremReward.isActiveAndEnabled &&
                              Game2.instance.pause &&
                              !ifcPause.mode &&

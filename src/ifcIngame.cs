@@ -496,26 +496,26 @@ public class ifcIngame : MonoBehaviour
 
         if (Game2.instance.inGame)
         {
-            bool version = Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.Multiplayer || Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.MultiplayerTuto;
+            bool battle = Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.Multiplayer || Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.MultiplayerTuto;
 
-            bool realVersion = version && !multituto;
+            bool realBattle = battle && !multituto;
 
-            if (p1.gameObject.activeSelf != realVersion || p7.activeSelf != realVersion)
+            if (p1.gameObject.activeSelf != realBattle || p7.activeSelf != realBattle)
             {
-                p1.gameObject.SetActive(realVersion);
-                p2.gameObject.SetActive(realVersion);
-                p4.gameObject.SetActive(realVersion);
-                p5.gameObject.SetActive(realVersion);
-                p6.gameObject.SetActive(realVersion);
-                p7.gameObject.SetActive(realVersion);
-                p8.gameObject.SetActive(realVersion);
+                p1.gameObject.SetActive(realBattle);
+                p2.gameObject.SetActive(realBattle);
+                p4.gameObject.SetActive(realBattle);
+                p5.gameObject.SetActive(realBattle);
+                p6.gameObject.SetActive(realBattle);
+                p7.gameObject.SetActive(realBattle);
+                p8.gameObject.SetActive(realBattle);
             }
 
-            bool b = version;
+            bool b = battle;
             if (fermer.activeSelf != b)
                 fermer.gameObject.SetActive(b);
 
-            if (version)
+            if (battle)
             {
                 zoneMultiplayer.localScale = Vector3.one * Game2.instance.reflex_quad[0].GetPropSize();
 
@@ -576,8 +576,8 @@ public class ifcIngame : MonoBehaviour
         v.y = hiddenFooter;
         h.y = hiddenHeader;
 
-        bool cara = Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.Multiplayer || Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.MultiplayerTuto;
-        if (cara)
+        bool battle = Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.Multiplayer || Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.MultiplayerTuto;
+        if (battle)
         {
             footer.localPosition = v;
             header.localPosition = h;

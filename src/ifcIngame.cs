@@ -491,9 +491,6 @@ public class ifcIngame : MonoBehaviour
             p8.transform.position = new Vector3(xpoint, ypoint, p8.transform.position.z);
         }
 
-        bool hay = time > .5f && Game2.instance.currentLevel.index != -2 && !showingTutorial;
-        bool stat = hay && !ExitLoseAnim.running && !ExitWinAnim.running;
-
         if (Game2.instance.inGame)
         {
             bool battle = Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.Multiplayer || Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.MultiplayerTuto;
@@ -511,9 +508,8 @@ public class ifcIngame : MonoBehaviour
                 p8.gameObject.SetActive(realBattle);
             }
 
-            bool b = battle;
-            if (fermer.activeSelf != b)
-                fermer.gameObject.SetActive(b);
+            if (fermer.activeSelf != battle)
+                fermer.gameObject.SetActive(battle);
 
             if (battle)
             {

@@ -43,10 +43,10 @@ public class ifcPause : MonoBehaviour
     {
         if (mode == false)
         {
-            int Pord = Zone.ZoneIndexForLevel(Game2.instance.currentLevel.index);
+            int zoneIndex = Zone.ZoneIndexForLevel(Game2.instance.currentLevel.index);
             if (Game2.instance.currentLevel.index >= 0)
             {
-                title.text = IfcZone.ConstellationName(Pord);
+                title.text = IfcZone.ConstellationName(zoneIndex);
                 backText.text = Localization.GetText("interface", 37);
                 subtitle.text = string.Concat(Localization.GetText(1), " ", (Game2.instance.currentLevel.index + 1).ToString());
             }
@@ -58,12 +58,12 @@ public class ifcPause : MonoBehaviour
 
             if (subtitle.gameObject.activeSelf != Game2.instance.currentLevel.index >= 0) subtitle.gameObject.SetActive(Game2.instance.currentLevel.index >= 0);
 
-            title.color = Interface.instance.contColors[Pord];
+            title.color = Interface.instance.contColors[zoneIndex];
 
             ColorBlock cb = button.colors;
-            cb.normalColor = Interface.instance.contColors[Pord];
-            cb.highlightedColor = Interface.instance.contColors[Pord];
-            cb.pressedColor = pressedColors[Pord];
+            cb.normalColor = Interface.instance.contColors[zoneIndex];
+            cb.highlightedColor = Interface.instance.contColors[zoneIndex];
+            cb.pressedColor = pressedColors[zoneIndex];
             button.colors = cb;
 
             bool showHint = !Game2.instance.currentRound.numbers && Game2.instance.currentLevel.index >= 2 && Profile.currentProfile.records[Game2.instance.currentLevel.index].hints;

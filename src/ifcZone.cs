@@ -356,11 +356,11 @@ public class IfcZone : MonoBehaviour {
 		}
 	}
 
-	public void ClickZone(int _zone, int _zone2) {
+	public void ClickZone(int _level, int _zone) {
 		MelvovexAudio.WEvent ("click_positive", 0f, 1f, 1f);
-		StartLevel (Zone.ZoneIndex (_zone2) + _zone);
+		StartLevel (Zone.ZoneIndex (_zone) + _level);
 
-		if (_zone == 0 && _zone2 == 0) {
+		if (_level == 0 && _zone == 0) {
 			Analytics.BajarCampanaButton (Analytics.CampanaButtons.Nivel1);
 		}
 	}

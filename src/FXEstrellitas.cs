@@ -41,8 +41,8 @@ public class FXEstrellitas : MonoBehaviour {
     }
 
     void Poblate() {
-        int stars = Random.Range(5 , 7);
-        for(int i = 0; i < stars; i++)
+        int starCount = Random.Range(5 , 7);
+        for(int i = 0; i < starCount; i++)
         {
             PrepareNewStar(true);
         }
@@ -96,10 +96,10 @@ public class FXEstrellitas : MonoBehaviour {
     void Update () {
         CheckPre();
         count += Time.deltaTime;
-        float emission = 1 / this.emission;
-        while(count >= emission)
+        float interval = 1 / emission;
+        while(count >= interval)
         {
-            count -= emission;
+            count -= interval;
             PrepareNewStar();
         }
 

@@ -17,7 +17,6 @@ public class FXQuakeWave : MonoBehaviour {
 	public void Setup ()
 	{
 		Make();
-        Rect playfield = DrawingInstance.GetPlayfield ();
 		transform.position = Vector3.zero; 
 	}
 	

@@ -26,8 +26,7 @@ public class FlareFX : MonoBehaviour {
             orig = new float[flares.Length];
             for (int i = 0; i < flares.Length; i++)
             {
-                float t = Random.Range(-range, range);
-                target[i] = t;
+                target[i] = Random.Range(-range, range);
                 orig[i] = flares[i].transform.localScale.y;
             }
         }

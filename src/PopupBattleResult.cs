@@ -68,10 +68,10 @@ public class PopupBattleResult : PopUp {
         }
         base.Show();
 
-        var local1 = Localization.GetText("interface", 31);
-        var local2 = Localization.GetText("interface", 32);
-        p1_label1.text = Game2.instance.p1_points > Game2.instance.p2_points ? local1 : local2;
-        p2_label1.text = Game2.instance.p1_points > Game2.instance.p2_points ? local2 : local1;
+        var winnerText = Localization.GetText("interface", 31);
+        var loserText = Localization.GetText("interface", 32);
+        p1_label1.text = Game2.instance.p1_points > Game2.instance.p2_points ? winnerText : loserText;
+        p2_label1.text = Game2.instance.p1_points > Game2.instance.p2_points ? loserText : winnerText;
 
         p1_label2.text = Game2.instance.p1_points.ToString();
         p2_label2.text = Game2.instance.p2_points.ToString();

@@ -632,20 +632,20 @@ public class ifcIngame : MonoBehaviour
             float i_star = fertile ? 0 : (Game2.instance.currentLevel.GetStarVal(0) - (Game2.instance.currentLevel.GetStarVal(1) - Game2.instance.currentLevel.GetStarVal(0)));
             float f_star = fertile ? Game2.instance.currentLevel.GetStarVal(2) + (Game2.instance.currentLevel.GetStarVal(2) - Game2.instance.currentLevel.GetStarVal(1)) : 0;
 
-            float visun = Game2.instance.GetVal();
+            float currentVal = Game2.instance.GetVal();
 
             bool st1r = false, st2r = false, st3r = false;
             if (fertile)
             {
-                st1r = visun >= Game2.instance.currentLevel.GetStarVal(0);
-                st2r = visun >= Game2.instance.currentLevel.GetStarVal(1);
-                st3r = visun >= Game2.instance.currentLevel.GetStarVal(2);
+                st1r = currentVal >= Game2.instance.currentLevel.GetStarVal(0);
+                st2r = currentVal >= Game2.instance.currentLevel.GetStarVal(1);
+                st3r = currentVal >= Game2.instance.currentLevel.GetStarVal(2);
             }
             else
             {
-                st1r = visun < Game2.instance.currentLevel.GetStarVal(0);
-                st2r = visun < Game2.instance.currentLevel.GetStarVal(1);
-                st3r = visun < Game2.instance.currentLevel.GetStarVal(2);
+                st1r = currentVal < Game2.instance.currentLevel.GetStarVal(0);
+                st2r = currentVal < Game2.instance.currentLevel.GetStarVal(1);
+                st3r = currentVal < Game2.instance.currentLevel.GetStarVal(2);
             }
 
             if (st1r)
@@ -779,10 +779,10 @@ public class ifcIngame : MonoBehaviour
             float i_star = 0;
             float f_star = Game2.instance.currentLevel.GetStarVal(2);
 
-            float visun = Game2.instance.GetVal();
+            float currentVal = Game2.instance.GetVal();
 
             bool st1r = false;
-            st1r = visun >= Game2.instance.currentLevel.GetStarVal(0);
+            st1r = currentVal >= Game2.instance.currentLevel.GetStarVal(0);
             b4.offsetMax = new Vector2(Mathf.Lerp(so4, 0, Mathf.InverseLerp(i_star, Game2.instance.currentLevel.GetStarVal(2), Game2.instance.GetVal())), b4.offsetMax.y);
             b5.offsetMin = new Vector2(Mathf.Lerp(-so5, 0, Mathf.InverseLerp(i_star, Game2.instance.currentLevel.GetStarVal(2), Game2.instance.GetVal())), b5.offsetMin.y);
 

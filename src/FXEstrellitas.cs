@@ -9,7 +9,7 @@ public class FXEstrellitas : MonoBehaviour {
     public static List<FXStarite> localStars;
     public float emission = 3;
     private float vSize = 8;
-    private float vSize2
+    private float vBottom
     {
         get
         {
@@ -79,11 +79,11 @@ public class FXEstrellitas : MonoBehaviour {
             Vector3 pos = localStars[i].transform.position;
             pos.y += _deltaY;
             float max = .25f;
-            if(vSize2 <= -vSize)
+            if(vBottom <= -vSize)
             {
                 if(pos.y > vSize + max)
-                    pos.y = vSize2 - max;
-                else if(pos.y < vSize2 - max)
+                    pos.y = vBottom - max;
+                else if(pos.y < vBottom - max)
                     pos.y = vSize + max;
             }
             localStars[i].transform.position = pos;
@@ -167,7 +167,7 @@ public class FXEstrellitas : MonoBehaviour {
     {
         Vector3 pos = new Vector3(
             Random.Range(hSize * -.5f , hSize * .5f ) +transform.position.x,
-            Random.Range(vSize2 , vSize) +transform.position.y,
+            Random.Range(vBottom , vSize) +transform.position.y,
             transform.position.z);
 
         GameObject c;

@@ -91,7 +91,7 @@ public class PopupResult : PopUp {
 		rain.SetActive(!_win);
         novaSad.SetActive(!_win);
 
-        float average = AverageSystem.instance.GetAverage(Game2.instance.currentLevel.id);
+        float averageTime = AverageSystem.instance.GetAverage(Game2.instance.currentLevel.id);
         if (_win) {
             var record = Profile.currentProfile.records[level];
             score.text = FormatTime(Game2.instance.levelTime);
@@ -103,7 +103,7 @@ public class PopupResult : PopUp {
             }
             best_num.text = FormatTime(record.time);
             this.average.text = Localization.GetText(10);
-            average_num.text = (average>=6000) ? "?" : FormatTime(average);
+            average_num.text = (averageTime>=6000) ? "?" : FormatTime(averageTime);
             Interface.instance.novaShare.CheckNova(AverageSystem.instance.GetPercent(Game2.instance.currentLevel.index, Game2.instance.levelTime));
         }
         else {Interface.instance.novaShare.CheckLose();}

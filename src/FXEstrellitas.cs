@@ -9,7 +9,7 @@ public class FXEstrellitas : MonoBehaviour {
     public static List<FXStarite> localStars;
     public float emission = 3;
     private float vSize = 8;
-    private float vSize2
+    private float vBottom
     {
         get
         {
@@ -41,8 +41,8 @@ public class FXEstrellitas : MonoBehaviour {
     }
 
     void Poblate() {
-        int stars = Random.Range(5 , 7);
-        for(int i = 0; i < stars; i++)
+        int starCount = Random.Range(5 , 7);
+        for(int i = 0; i < starCount; i++)
         {
             PrepareNewStar(true);
         }
@@ -79,11 +79,11 @@ public class FXEstrellitas : MonoBehaviour {
             Vector3 pos = localStars[i].transform.position;
             pos.y += _deltaY;
             float max = .25f;
-            if(vSize2 <= -vSize)
+            if(vBottom <= -vSize)
             {
                 if(pos.y > vSize + max)
-                    pos.y = vSize2 - max;
-                else if(pos.y < vSize2 - max)
+                    pos.y = vBottom - max;
+                else if(pos.y < vBottom - max)
                     pos.y = vSize + max;
             }
             localStars[i].transform.position = pos;
@@ -96,10 +96,10 @@ public class FXEstrellitas : MonoBehaviour {
     void Update () {
         CheckPre();
         count += Time.deltaTime;
-        float emission = 1 / this.emission;
-        while(count >= emission)
+        float interval = 1 / emission;
+        while(count >= interval)
         {
-            count -= emission;
+            count -= interval;
             PrepareNewStar();
         }
 
@@ -167,7 +167,7 @@ public class FXEstrellitas : MonoBehaviour {
     {
         Vector3 pos = new Vector3(
             Random.Range(hSize * -.5f , hSize * .5f ) +transform.position.x,
-            Random.Range(vSize2 , vSize) +transform.position.y,
+            Random.Range(vBottom , vSize) +transform.position.y,
             transform.position.z);
 
         GameObject c;

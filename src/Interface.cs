@@ -33,7 +33,7 @@ public class Interface : MonoBehaviour {
 	public ifcMainMenu main_menu;
 	public ifcSurvival1 survival1;
 	public ifcOptions options;
-	public PopupPreLevel popupPreLevel2;
+	public PopupPreLevel popupPreLevel;
 	public PopupPremReward popupPremReward;
 	public PopupResult popupResult;
 	public PopupBattleResult popupBattleResult;
@@ -67,8 +67,7 @@ public class Interface : MonoBehaviour {
 	public int currentZone{
 		get{return m_currentZone;}
 		set{
-			int zs = 5;
-			int zix = Mathf.Clamp(value,0,zs-1);
+			int zix = Mathf.Clamp(value,0,Zone.maxZones-1);
 			prePremiumLabelPos = premiumLabel.position.y;
 			prePremiumLabelNovaPos = premiumLabelNova.position.y;
 			currentPremiumLabel = !Zone.ZoneUnlocked(zix) && !Purchases.premium.content;
@@ -195,11 +194,11 @@ public class Interface : MonoBehaviour {
 		 if (Game2.instance.currentLevel.index>=1){
 			isok = true;
 			Game2.instance.Pause();
-			popupPreLevel2.Show();
+			popupPreLevel.Show();
 		} else if (Game2.instance.currentLevel.index==0){ //si es el tutorial...
-			Record riri = Profile.currentProfile.records[Game2.instance.currentLevel.index];
-			riri.tries++;
-			Analytics.StartGame(riri);
+			Record record = Profile.currentProfile.records[Game2.instance.currentLevel.index];
+			record.tries++;
+			Analytics.StartGame(record);
 		}
 		return isok;
 	}
@@ -213,10 +212,10 @@ public class Interface : MonoBehaviour {
 	public bool onSwip{
 		get{
 			bool rotSwip = (rotTime/maxRotTime)>0.9f;
-			bool wtf = progressAnim>0;
+			bool progressSwip = progressAnim>0;
 			float gzs = gozonesTime/gozonesMaxTime;
 			bool gozonesSwip = (gzs<0.95f && gzs>0.05f);
-			return rotSwip || gozonesSwip || wtf;
+			return rotSwip || gozonesSwip || progressSwip;
 		}
 	}
 
@@ -300,7 +299,7 @@ public class Interface : MonoBehaviour {
 	}
 
 	public void CheckConst(int _level){
-		for (int i=0;i<5;i++){
+		for (int i=0;i<Zone.maxZones;i++){
 			if (_level == Zone.ZoneIndex(i)+Zone.ZoneCount(i)-1){
 				progressAnim = 3.5f;
 			}
@@ -317,8 +316,8 @@ public class Interface : MonoBehaviour {
 	void Update () {
 		if (Input.GetKeyDown(KeyCode.Escape)){
 			if (Game2.instance.inGame){
-				if (popupPreLevel2.isActiveAndEnabled){
-					popupPreLevel2.Back();
+				if (popupPreLevel.isActiveAndEnabled){
+					popupPreLevel.Back();
 				} else if (Game2.instance.pause){
 					ifcIngame.instance.UnPause();
 				} else if (Game2.instance.currentLevel.rounds[0].gameplay==Drawing.GamePlay.Multiplayer || Game2.instance.currentLevel.rounds[0].gameplay==Drawing.GamePlay.MultiplayerTuto){
@@ -388,7 +387,7 @@ public class Interface : MonoBehaviour {
 		MelvovexAudio.sfxVolume = Mathf.Clamp(MelvovexAudio.sfxVolume+(Options.sound.content && !Publi.onVideo?1f:-1f)*Time.deltaTime,float.Epsilon,1f);
 
 		if (IfcZone.zoneInstances!=null){
-			for (int i=0;i<5;i++){
+			for (int i=0;i<Zone.maxZones;i++){
 				if (IfcZone.zoneInstances[i]!=null){
 					bool isInCam = false;
 					var zp = IfcZone.zoneInstances[i].transform;
@@ -411,9 +410,8 @@ public class Interface : MonoBehaviour {
 
 		if (rotTime>0f && !onDrag){
 			rotTime = Mathf.Clamp(rotTime-Time.deltaTime,0f,float.MaxValue);
-			float zonesT = Easing.Elastic2.Out((1f-(rotTime/maxRotTime)));
-			float p = ((1f-zonesT))*originalRot+(zonesT)*targetRot;
-			zonesXpos = p;
+			float ease = Easing.Elastic2.Out((1f-(rotTime/maxRotTime)));
+			zonesXpos = ((1f-ease))*originalRot+(ease)*targetRot;
 			
 		} else if (rotTime<=0f && !onDrag){
 			originalRot = targetRot = zonesXpos = m_currentZone*zdist;

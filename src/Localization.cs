@@ -46,8 +46,8 @@ public static class Localization {
 		string filename = FileName(langPref.content);
 		string language = ServerConfigs.GetString(filename + "_" + Localization.backend_version, string.Empty);
 		if (string.IsNullOrEmpty(language)) {
-			TextAsset language2 = Resources.Load(filename) as TextAsset;
-			language = language2.text;
+			TextAsset asset = Resources.Load(filename) as TextAsset;
+			language = asset.text;
 		}
 		if (language != current) {
 			current = language;
@@ -70,11 +70,10 @@ public static class Localization {
 	private static void Filter() {
 		indexes = new Dictionary<string, int>();
 		for (int tt = 0; tt < texts.Length; tt++) {
-			int local_tt = tt;
-			string local_text = texts[tt];
-			texts[local_tt] = local_text.Replace("\\n", "\n");
-			if (local_text.StartsWith("##")) {
-				indexes.Add(texts[local_tt].Substring(3).TrimEnd(), local_tt + 2);				
+			string text = texts[tt];
+			texts[tt] = text.Replace("\\n", "\n");
+			if (text.StartsWith("##")) {
+				indexes.Add(texts[tt].Substring(3).TrimEnd(), tt + 2);				
 			}
 		}
 	}
@@ -115,7 +114,7 @@ public static class Localization {
 		string outputString = string.Empty;
 		float size = _size;
 		if (_special) {
-			size = _size * ((float)Screen.height / 747.0f);
+			size = _size * (Screen.height / 747.0f);
 		}
 		string addSize = "<size=" + Mathf.RoundToInt(size) + ">";
 		for (int cc = 0; cc < baseString.Length; cc++) {

@@ -119,7 +119,7 @@ public class ifcIngame : MonoBehaviour
 
     public void FullWave(Color _color, float _delay = 0, float _maxTime = 1)
     {
-        GameObject g = (GameObject)Instantiate(fxFullWave);
+        GameObject g = Instantiate(fxFullWave);
         g.GetComponent<fxFullWave>().Setup(_color, _delay, _maxTime);
     }
 
@@ -199,7 +199,7 @@ public class ifcIngame : MonoBehaviour
         if (pauseButton.activeSelf != buttonPause)
             pauseButton.SetActive(buttonPause);
 
-        bool buttonunPause = !Interface.instance.popupPreLevel2.isActiveAndEnabled &&
+        bool buttonunPause = !Interface.instance.popupPreLevel.isActiveAndEnabled &&
                              !Interface.instance.popupPremReward.isActiveAndEnabled &&
                              Game2.instance.pause &&
                              !ifcPause.mode &&
@@ -491,35 +491,31 @@ public class ifcIngame : MonoBehaviour
             p8.transform.position = new Vector3(xpoint, ypoint, p8.transform.position.z);
         }
 
-        bool hay = time > .5f && Game2.instance.currentLevel.index != -2 && !showingTutorial;
-        bool stat = hay && !ExitLoseAnim.running && !ExitWinAnim.running;
-
         if (Game2.instance.inGame)
         {
-            bool version = Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.Multiplayer || Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.MultiplayerTuto;
+            bool battle = Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.Multiplayer || Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.MultiplayerTuto;
 
-            bool realVersion = version && !multituto;
+            bool realBattle = battle && !multituto;
 
-            if (p1.gameObject.activeSelf != realVersion || p7.activeSelf != realVersion)
+            if (p1.gameObject.activeSelf != realBattle || p7.activeSelf != realBattle)
             {
-                p1.gameObject.SetActive(realVersion);
-                p2.gameObject.SetActive(realVersion);
-                p4.gameObject.SetActive(realVersion);
-                p5.gameObject.SetActive(realVersion);
-                p6.gameObject.SetActive(realVersion);
-                p7.gameObject.SetActive(realVersion);
-                p8.gameObject.SetActive(realVersion);
+                p1.gameObject.SetActive(realBattle);
+                p2.gameObject.SetActive(realBattle);
+                p4.gameObject.SetActive(realBattle);
+                p5.gameObject.SetActive(realBattle);
+                p6.gameObject.SetActive(realBattle);
+                p7.gameObject.SetActive(realBattle);
+                p8.gameObject.SetActive(realBattle);
             }
 
-            bool b = version;
-            if (fermer.activeSelf != b)
-                fermer.gameObject.SetActive(b);
+            if (fermer.activeSelf != battle)
+                fermer.gameObject.SetActive(battle);
 
-            if (version)
+            if (battle)
             {
                 zoneMultiplayer.localScale = Vector3.one * Game2.instance.reflex_quad[0].GetPropSize();
 
-                string t2 = Localization.GetText(5, false) + " " + Game2.instance.roundsDone + "/" + 7;
+                string t2 = Localization.GetText(5, false) + " " + Game2.instance.roundsDone + "/" + Game2.duelRounds;
                 if (p1.text != t2)
                     p1.text = t2;
 
@@ -576,8 +572,8 @@ public class ifcIngame : MonoBehaviour
         v.y = hiddenFooter;
         h.y = hiddenHeader;
 
-        bool cara = Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.Multiplayer || Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.MultiplayerTuto;
-        if (cara)
+        bool battle = Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.Multiplayer || Game2.instance.currentLevel.rounds[0].gameplay == Drawing.GamePlay.MultiplayerTuto;
+        if (battle)
         {
             footer.localPosition = v;
             header.localPosition = h;
@@ -636,20 +632,20 @@ public class ifcIngame : MonoBehaviour
             float i_star = fertile ? 0 : (Game2.instance.currentLevel.GetStarVal(0) - (Game2.instance.currentLevel.GetStarVal(1) - Game2.instance.currentLevel.GetStarVal(0)));
             float f_star = fertile ? Game2.instance.currentLevel.GetStarVal(2) + (Game2.instance.currentLevel.GetStarVal(2) - Game2.instance.currentLevel.GetStarVal(1)) : 0;
 
-            float visun = Game2.instance.GetVal();
+            float currentVal = Game2.instance.GetVal();
 
             bool st1r = false, st2r = false, st3r = false;
             if (fertile)
             {
-                st1r = visun >= Game2.instance.currentLevel.GetStarVal(0);
-                st2r = visun >= Game2.instance.currentLevel.GetStarVal(1);
-                st3r = visun >= Game2.instance.currentLevel.GetStarVal(2);
+                st1r = currentVal >= Game2.instance.currentLevel.GetStarVal(0);
+                st2r = currentVal >= Game2.instance.currentLevel.GetStarVal(1);
+                st3r = currentVal >= Game2.instance.currentLevel.GetStarVal(2);
             }
             else
             {
-                st1r = visun < Game2.instance.currentLevel.GetStarVal(0);
-                st2r = visun < Game2.instance.currentLevel.GetStarVal(1);
-                st3r = visun < Game2.instance.currentLevel.GetStarVal(2);
+                st1r = currentVal < Game2.instance.currentLevel.GetStarVal(0);
+                st2r = currentVal < Game2.instance.currentLevel.GetStarVal(1);
+                st3r = currentVal < Game2.instance.currentLevel.GetStarVal(2);
             }
 
             if (st1r)
@@ -783,10 +779,10 @@ public class ifcIngame : MonoBehaviour
             float i_star = 0;
             float f_star = Game2.instance.currentLevel.GetStarVal(2);
 
-            float visun = Game2.instance.GetVal();
+            float currentVal = Game2.instance.GetVal();
 
             bool st1r = false;
-            st1r = visun >= Game2.instance.currentLevel.GetStarVal(0);
+            st1r = currentVal >= Game2.instance.currentLevel.GetStarVal(0);
             b4.offsetMax = new Vector2(Mathf.Lerp(so4, 0, Mathf.InverseLerp(i_star, Game2.instance.currentLevel.GetStarVal(2), Game2.instance.GetVal())), b4.offsetMax.y);
             b5.offsetMin = new Vector2(Mathf.Lerp(-so5, 0, Mathf.InverseLerp(i_star, Game2.instance.currentLevel.GetStarVal(2), Game2.instance.GetVal())), b5.offsetMin.y);
 

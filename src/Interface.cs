@@ -434,19 +434,19 @@ public class Interface : MonoBehaviour {
 		}
 		
 		float aniso = Easing.Elastic3.Out(Mathf.Clamp01((1f-(rotTime/maxRotTime))*2f));
-		float npbpy = zonesT.transform.position.y + (currentPremiumLabel?0f:-2.7f);
-		float npbnpy = zonesT.transform.position.y + (currentPremiumLabelNova?0f:-2.7f);
+		float premiumLabelY = zonesT.transform.position.y + (currentPremiumLabel?0f:-2.7f);
+		float premiumLabelNovaY = zonesT.transform.position.y + (currentPremiumLabelNova?0f:-2.7f);
 
 		if (rotTime>0f){
-			npbpy = Mathf.LerpUnclamped(prePremiumLabelPos,zonesT.transform.position.y + (currentPremiumLabel?0f:-2.7f),aniso);
-			npbnpy = Mathf.LerpUnclamped(prePremiumLabelNovaPos,zonesT.transform.position.y + (currentPremiumLabelNova?0f:-2.7f),aniso);
+			premiumLabelY = Mathf.LerpUnclamped(prePremiumLabelPos,zonesT.transform.position.y + (currentPremiumLabel?0f:-2.7f),aniso);
+			premiumLabelNovaY = Mathf.LerpUnclamped(prePremiumLabelNovaPos,zonesT.transform.position.y + (currentPremiumLabelNova?0f:-2.7f),aniso);
 		} else {
-			npbpy = zonesT.transform.position.y + (currentPremiumLabel?0f:-2.7f);
-			npbnpy = zonesT.transform.position.y + (currentPremiumLabelNova?0f:-2.7f);
+			premiumLabelY = zonesT.transform.position.y + (currentPremiumLabel?0f:-2.7f);
+			premiumLabelNovaY = zonesT.transform.position.y + (currentPremiumLabelNova?0f:-2.7f);
 		}
 		
-		premiumLabel.position = new Vector3(options.transform.position.x-optionsDistance,npbpy, premiumLabel.position.z);
-		premiumLabelNova.position = new Vector3(options.transform.position.x-optionsDistance,npbnpy, premiumLabelNova.position.z);
+		premiumLabel.position = new Vector3(options.transform.position.x-optionsDistance,premiumLabelY, premiumLabel.position.z);
+		premiumLabelNova.position = new Vector3(options.transform.position.x-optionsDistance,premiumLabelNovaY, premiumLabelNova.position.z);
 
 		float ctgRot = targetRot;
 		if (onDrag){

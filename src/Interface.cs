@@ -363,9 +363,9 @@ public class Interface : MonoBehaviour {
 		bool anyGrid = !premium.gameObject.activeSelf && !ifcIngame.instance.gameObject.activeSelf && !ifcRate.gameObject.activeSelf && !currentPremiumLabel && !credits.gameObject.activeSelf && !Purchases.premium.content && !popupBattleResult.gameObject.activeSelf && !ifcOptions.deployed && (gozonesTime/gozonesMaxTime) > 0.9f;
 
 		bool btnsState = !premium.gameObject.activeSelf && !popupResult.gameObject.activeSelf && !ifcRate.gameObject.activeSelf;
-		bool mst = pos != 0f && !ingameObject.activeSelf && btnsState;
-		if (zonesT.gameObject.activeSelf != mst){
-			zonesT.gameObject.SetActive(mst);
+		bool zonesVisible = pos != 0f && !ingameObject.activeSelf && btnsState;
+		if (zonesT.gameObject.activeSelf != zonesVisible){
+			zonesT.gameObject.SetActive(zonesVisible);
 		}
 		bool mm = btnsState && pos != 1f && !Game2.instance.inGame && !ifcIngame.instance.isActiveAndEnabled && !popupBattleResult.gameObject.activeSelf;
 
@@ -404,7 +404,7 @@ public class Interface : MonoBehaviour {
 			}
 		}
 
-		if (mst && progressAnim>0){
+		if (zonesVisible && progressAnim>0){
 			ManageConstellationAnim();
 		}
 

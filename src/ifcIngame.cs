@@ -627,15 +627,15 @@ public class ifcIngame : MonoBehaviour
 
         if (visible)
         {
-            bool fertile = Game2.instance.currentLevel.GetStarVal(0) <= Game2.instance.currentLevel.GetStarVal(1);
+            bool ascending = Game2.instance.currentLevel.GetStarVal(0) <= Game2.instance.currentLevel.GetStarVal(1);
 
-            float i_star = fertile ? 0 : (Game2.instance.currentLevel.GetStarVal(0) - (Game2.instance.currentLevel.GetStarVal(1) - Game2.instance.currentLevel.GetStarVal(0)));
-            float f_star = fertile ? Game2.instance.currentLevel.GetStarVal(2) + (Game2.instance.currentLevel.GetStarVal(2) - Game2.instance.currentLevel.GetStarVal(1)) : 0;
+            float i_star = ascending ? 0 : (Game2.instance.currentLevel.GetStarVal(0) - (Game2.instance.currentLevel.GetStarVal(1) - Game2.instance.currentLevel.GetStarVal(0)));
+            float f_star = ascending ? Game2.instance.currentLevel.GetStarVal(2) + (Game2.instance.currentLevel.GetStarVal(2) - Game2.instance.currentLevel.GetStarVal(1)) : 0;
 
             float currentVal = Game2.instance.GetVal();
 
             bool st1r = false, st2r = false, st3r = false;
-            if (fertile)
+            if (ascending)
             {
                 st1r = currentVal >= Game2.instance.currentLevel.GetStarVal(0);
                 st2r = currentVal >= Game2.instance.currentLevel.GetStarVal(1);

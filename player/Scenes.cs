@@ -1,6 +1,7 @@
 // The game's three scenes built in code, as Unity loads them from its scene files: 0 FirstLoad, 1 logo, 2 the game.
 // Roots are made in the order Unity wakes them; a component's Start follows the order it was added in.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -349,6 +350,7 @@ public static class Scenes
 		bat.p1_label1 = Tx("p1_label", t); bat.p1_label2 = Tx("p1_points", t); bat.p2_label1 = Tx("p2_label", t); bat.p2_label2 = Tx("p2_points", t);
 		bat.nova = Node("nova", t);
 		bat.starStub1 = G("star", Node("stars1", t), false); bat.starStub2 = G("star", Node("stars2", t), false);
+		bat.stars1 = new List<GameObject>(); bat.stars2 = new List<GameObject>(); // as the scene's serializer gives them
 
 		var sur = itf.survival1 = C<ifcSurvival1>("survival", ui, false);
 		t = sur.transform;

@@ -270,6 +270,17 @@ public class JobTests : TestData
 	}
 
 	[Fact]
+	public void Job09_BattleLeftBeforeAnyResultReturnsToTheMenu()
+	{
+		Menu();
+		Run("send World/menu Battle", "wait 3");
+		Run("send Interface/ingame Fermer", "wait 2");
+		Assert.Empty(EngineHost.exceptions);
+		Assert.False(G.inGame);
+		Assert.True(Active("World/menu/battle"));
+	}
+
+	[Fact]
 	public void Job10_OptionsLanguagesLinksKeptAfterRestart()
 	{
 		Menu();
